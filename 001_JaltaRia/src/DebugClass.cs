@@ -4,6 +4,7 @@ using System.Text;
 using System.Threading;
 
 using Microsoft.Win32.SafeHandles;
+using static JaltaRia.ByteConverter;
 
 namespace JaltaRia
 {
@@ -229,69 +230,6 @@ namespace JaltaRia
 			}
 
 			return ReturnCode;
-		}
-
-		/// <summary>
-		/// The payload is little-endian; for example, bytes 03 00 00 00 at offset 3 give 3. On a
-		/// big-endian host the whole array is reversed, which moves the same four bytes to Length -
-		/// 4 - StartIndex; with a 64-byte buffer and start 3 that is 57.
-		/// </summary>
-		private Int32 SmartToInt32(byte[] ByteArray, int StartIndex)
-		{
-			if (BitConverter.IsLittleEndian) {
-				return BitConverter.ToInt32 (ByteArray, StartIndex);
-			} else {
-				return BitConverter.ToInt32 (ByteArray.Reverse ().ToArray (), ByteArray.Length - 4 - StartIndex);
-			}
-		}
-
-		private UInt16 SmartToUInt16(byte[] ByteArray, int StartIndex)
-		{
-			if (BitConverter.IsLittleEndian) {
-				return BitConverter.ToUInt16 (ByteArray, StartIndex);
-			} else {
-				return BitConverter.ToUInt16 (ByteArray.Reverse ().ToArray (), ByteArray.Length - 4 - StartIndex);
-			}
-		}
-
-		private UInt32 SmartToUInt32(byte[] ByteArray, int StartIndex)
-		{
-			if (BitConverter.IsLittleEndian) {
-				return BitConverter.ToUInt32 (ByteArray, StartIndex);
-			} else {
-				return BitConverter.ToUInt32 (ByteArray.Reverse ().ToArray (), ByteArray.Length - 4 - StartIndex);
-			}
-		} 
-
-		/// <summary>
-		/// The result is always little-endian, matching the byte order that the readers expect from
-		/// the device.
-		/// </summary>
-		private byte[] SmartGetBytes(Int32 Value)
-		{
-			if (BitConverter.IsLittleEndian) {
-				return BitConverter.GetBytes (Value);
-			} else {
-				return BitConverter.GetBytes (Value).Reverse ().ToArray (); 
-			}
-		}
-
-		private byte[] SmartGetBytes(UInt16 Value)
-		{
-			if (BitConverter.IsLittleEndian) {
-				return BitConverter.GetBytes (Value);
-			} else {
-				return BitConverter.GetBytes (Value).Reverse ().ToArray (); 
-			}
-		}
-
-		private byte[] SmartGetBytes(UInt32 Value)
-		{
-			if (BitConverter.IsLittleEndian) {
-				return BitConverter.GetBytes (Value);
-			} else {
-				return BitConverter.GetBytes (Value).Reverse ().ToArray (); 
-			}
 		}
 
 		public bool GetRawMotionSensorValues(PhysicalSensorType_t SensorType, Int32[] RawSensorValues)

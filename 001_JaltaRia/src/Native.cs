@@ -355,4 +355,12 @@ namespace JaltaRia
             internal string DevicePath;                 //  TCHAR/WCHAR
         }
     }
+
+    /// <summary>
+    /// The HID entry points of Native under the name the request classes call them by.
+    /// </summary>
+    public class NativeHidClass : Native
+    {
+    }
+
 }

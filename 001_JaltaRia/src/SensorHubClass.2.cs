@@ -51,6 +51,24 @@ namespace JaltaRia
 		STM32L151	= 2
 	}
 
+	/// <summary>
+	/// st_devcon's exit codes (Success, RestartToOperateRequired) and the states its status
+	/// output is mapped to. Every failure sorts below DriverRunning.
+	/// </summary>
+	public enum STDevConReturnCodes : int
+	{
+		Success						= 0,
+		RestartToOperateRequired	= 1,
+		GenFailure					= 2,
+		GenWinFailure				= 3,
+		NoMatchingDevices			= 4,
+		DriverRunning				= 5,
+		DeviceDisabled				= 6,
+		DriverFailedLoad			= 7,
+		CouldNotEnable				= 8,
+		DriverInstalledOk			= 9
+	}
+
 	public enum PhysicalSensorType_t : int
 	{
 		None		= 0,

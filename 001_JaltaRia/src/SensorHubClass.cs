@@ -462,11 +462,10 @@ namespace JaltaRia
                     if ((!DeviceHandle.IsClosed) && (!DeviceHandle.IsInvalid) && (DeviceHandle != null))
                     {
                         CurrentMode = SensorHubMode_t.SensorMode;
-                        SensorClass sc = new SensorClass();
                         // Overwrites slot 0 with the value from SensorClass; slot 2 keeps the
                         // attribute version.
-                        CurrentVersion[0] = sc.GetBootloaderVersion();
-                        ProcessorType = sc.GetProcessorType();
+                        CurrentVersion[0] = (UInt16)SensorClass.GetBootloaderVersion();
+                        ProcessorType = (ProcessorType_t)SensorClass.GetProcessorType();
                     }
                 }
                 catch

@@ -113,14 +113,14 @@ namespace GalneNor
         /// </summary>
         static readonly Dictionary<string, SensorOrientation_t> OrientationConversionDictionary = new Dictionary<string, SensorOrientation_t>() 
         { 
-            { "000", SensorOrientation_t.ST_LSM303AGR_XYZ },
-            { "001", SensorOrientation_t.ST_LSM303AGR_XZmY },
-            { "010", SensorOrientation_t.ST_LSM303AGR_YXmZ },
-            { "011", SensorOrientation_t.ST_LSM303AGR_YmZmX },
-            { "100", SensorOrientation_t.ST_LSM303AGR_ZYmX },
-            { "101", SensorOrientation_t.ST_LSM303AGR_ZmYX },
-            { "110", SensorOrientation_t.ST_LSM303AGR_mZXY },
-            { "111", SensorOrientation_t.ST_LSM303AGR_mZmYmX }
+            { "000", SensorOrientation_t.LMN_000 },
+            { "001", SensorOrientation_t.LMN_001 },
+            { "010", SensorOrientation_t.LMN_010 },
+            { "011", SensorOrientation_t.LMN_011 },
+            { "100", SensorOrientation_t.LMN_100 },
+            { "101", SensorOrientation_t.LMN_101 },
+            { "110", SensorOrientation_t.LMN_110 },
+            { "111", SensorOrientation_t.LMN_111 }
         };
 
         /// <summary>
@@ -229,7 +229,7 @@ namespace GalneNor
             int SensorIndex = Convert.ToInt32(SensorType);
 
             // Only indexes up to ST_SECONDARY_ACC have a file name and a template.
-            if (SensorIndex <= Convert.ToInt32(SensorType_t.ST_SECONDARY_ACC)
+            if (SensorIndex <= Convert.ToInt32(SensorType_t.SECONDARY_ACCELEROMETER)
                 && (Offset.Length == 3))
             {
                 string FileName = MotionSensorOffsetCalibrationFileNames[SensorIndex];
@@ -267,7 +267,7 @@ namespace GalneNor
 
             // Only indexes up to ST_ACC are accepted here, even though sensitivity names and
             // templates exist for later sensors.
-            if (SensorIndex <= Convert.ToInt32(SensorType_t.ST_ACC)
+            if (SensorIndex <= Convert.ToInt32(SensorType_t.PRIMARY_ACCELEROMETER)
                 && (Sensitivity.Length == 3))
             {
                 string FileName = SensitivityCalibrationFileNames[SensorIndex];
@@ -298,7 +298,7 @@ namespace GalneNor
             bool Success = false;
             int SensorIndex = Convert.ToInt32(SensorType);
 
-            if (SensorIndex <= Convert.ToInt32(SensorType_t.ST_SECONDARY_ACC)
+            if (SensorIndex <= Convert.ToInt32(SensorType_t.SECONDARY_ACCELEROMETER)
                 && (Offset.Length == 3))
             {
                 string FileName = MotionSensorOffsetCalibrationFileNames[SensorIndex];
@@ -341,7 +341,7 @@ namespace GalneNor
             bool Success = false;
             int SensorIndex = Convert.ToInt32(SensorType);
 
-            if (SensorIndex <= Convert.ToInt32(SensorType_t.ST_ACC)
+            if (SensorIndex <= Convert.ToInt32(SensorType_t.PRIMARY_ACCELEROMETER)
                 && (Sensitivity.Length == 3))
             {
                 string FileName = SensitivityCalibrationFileNames[SensorIndex];
@@ -378,7 +378,7 @@ namespace GalneNor
             int SensorIndex = Convert.ToInt32(SensorType);
 
             // No array check is needed here, since an orientation is a single enum value.
-            if (SensorIndex <= Convert.ToInt32(SensorType_t.ST_SECONDARY_ACC))
+            if (SensorIndex <= Convert.ToInt32(SensorType_t.SECONDARY_ACCELEROMETER))
             {
                 string FileName = MotionSensorOrientationCalibrationFileNames[SensorIndex];
                 if (File.Exists(FileName))
@@ -388,8 +388,8 @@ namespace GalneNor
                 }
 
                 List<string> FileContents = new List<string>(MotionSensorOrientationCalibrationFileContents[SensorIndex]);
-                // Writes the last three characters of the enum member's name, so ST_LSM303AGR_XYZ
-                // writes "XYZ".
+                // Writes the last three characters of the enum member's name, so LMN_101 writes
+                // "101".
                 FileContents[1] += Orientation.ToString().Substring(Orientation.ToString().Length-3);
 
                 using (StreamWriter sw = new StreamWriter(FileName))
@@ -406,7 +406,7 @@ namespace GalneNor
             bool Success = false;
             int SensorIndex = Convert.ToInt32(SensorType);
 
-            if (SensorIndex <= Convert.ToInt32(SensorType_t.ST_SECONDARY_ACC))
+            if (SensorIndex <= Convert.ToInt32(SensorType_t.SECONDARY_ACCELEROMETER))
             {
                 string FileName = MotionSensorOrientationCalibrationFileNames[SensorIndex];
                 if (File.Exists(FileName))

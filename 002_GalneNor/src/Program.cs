@@ -433,7 +433,7 @@ namespace GalneNor
 
             // If any token is unknown, the values below are skipped and Main reports an
             // invalid-command error.
-            if (commandLineParameters.Contains(CommandLineParameter.UnknownParameter))
+            if (commandLineParameters.Contains(CommandLineParameter.UnknownParameter) || mainArgument.Equals(CommandLineMainArgument.UnknownMainArgument))
             {
                 retVal = false;
             }
@@ -618,14 +618,14 @@ namespace GalneNor
             {
                 // Mode None means the hub was not found. On an I2C connection the device is
                 // re-enumerated once and looked up again before detection is treated as failed.
-                if (sensorHubObject.DeviceMode.Equals(SensorHubObject.Mode.None))
+                if (sensorHubObject.DeviceMode.Equals(SensorHubObject.Mode.Unknown))
                 {
                     if (SensorHubObject.DeviceConnection.Equals(SensorHubObject.Connection.I2C))
                     {
                         if (NativeDevconClass.ReenumerateDevice(HardwareId, 0, ref inBootloaderMode))
                         {
                             sensorHubObject = new SensorHubObject(HardwareId);
-                            if(sensorHubObject.DeviceMode.Equals(SensorHubObject.Mode.None))
+                            if(sensorHubObject.DeviceMode.Equals(SensorHubObject.Mode.Unknown))
                                 exitCode.SetDetectionError();
 
                         }
@@ -674,7 +674,7 @@ namespace GalneNor
                         else
                         {
                             // Any mode other than -sensor is sent as BootLoader.
-                            SensorHubObject.Mode RequestedMode = SensorHubObject.Mode.BootLoader;
+                            SensorHubObject.Mode RequestedMode = SensorHubObject.Mode.Bootloader;
                             if (commandLineParameters.Contains(CommandLineParameter.SensorMode))
                             {
                                 RequestedMode = SensorHubObject.Mode.Sensor;
@@ -707,7 +707,7 @@ namespace GalneNor
                         {
                             // The hub must be in bootloader mode before the image is sent. If the
                             // switch fails, NoError becomes false and the update below is skipped.
-                            if (!sensorHubObject.SetMode(SensorHubObject.Mode.BootLoader, 0, ref inBootloaderMode))
+                            if (!sensorHubObject.SetMode(SensorHubObject.Mode.Bootloader, 0, ref inBootloaderMode))
                             {
                                 Console.WriteLine("Error switching modes!");
                                 exitCode.SetModeSwitchError();
@@ -821,7 +821,7 @@ namespace GalneNor
                     {
                         if (commandLineParameters.Contains(CommandLineParameter.PerformOrientationCalibration))
                         {
-                            if (!CalibrateSensorOrientation(SensorType_t.Accelerometer))
+                            if (!CalibrateSensorOrientation(SensorType_t.PRIMARY_ACCELEROMETER))
                             {
                                 exitCode.SetCommandFailureError();
                             }
@@ -842,7 +842,7 @@ namespace GalneNor
                     {
                         if (commandLineParameters.Contains(CommandLineParameter.PerformOrientationCalibration))
                         {
-                            if (!CalibrateSensorOrientation(SensorType_t.Gyrometer))
+                            if (!CalibrateSensorOrientation(SensorType_t.PRIMARY_GYROMETER))
                             {
                                 exitCode.SetCommandFailureError();
                             }
@@ -874,7 +874,7 @@ namespace GalneNor
                     {
                         if (commandLineParameters.Contains(CommandLineParameter.PerformOrientationCalibration))
                         {
-                            if (!CalibrateSensorOrientation(SensorType_t.Magnetometer))
+                            if (!CalibrateSensorOrientation(SensorType_t.PRIMARY_MAGNETOMETER))
                             {
                                 exitCode.SetCommandFailureError();
                             }
@@ -884,7 +884,7 @@ namespace GalneNor
                                  commandLineParameters.Contains(CommandLineParameter.ClearCalibration) ||
                                  commandLineParameters.Contains(CommandLineParameter.GetStatus))
                         {
-                            if (!MotionSensorOffsetCalibration(SensorType_t.Magnetometer))
+                            if (!MotionSensorOffsetCalibration(SensorType_t.PRIMARY_MAGNETOMETER))
                             {
                                 exitCode.SetCommandFailureError();
                             }
@@ -929,14 +929,14 @@ namespace GalneNor
                     {
                         if (commandLineParameters.Contains(CommandLineParameter.InterruptSettingCalibration))
                         {
-                            if (!ConfigureSecondaryAccelerometerFreeFallInterrupt(SensorType_t.SecondaryAccelerometer))
+                            if (!ConfigureSecondaryAccelerometerFreeFallInterrupt(SensorType_t.SECONDARY_ACCELEROMETER))
                             {
                                 exitCode.SetCommandFailureError();
                             }
                         }
                         else if (commandLineParameters.Contains(CommandLineParameter.PerformOrientationCalibration))
                         {
-                            if (!CalibrateSensorOrientation(SensorType_t.SecondaryAccelerometer))
+                            if (!CalibrateSensorOrientation(SensorType_t.SECONDARY_ACCELEROMETER))
                             {
                                 exitCode.SetCommandFailureError();
                             }
@@ -1150,7 +1150,7 @@ namespace GalneNor
             #endregion
             #region Processor
             // The processor check is skipped when the hub reports no processor.
-            if ((ImageFile != null) && (!SensorHub.DeviceProcessor.Equals(SensorHubObject.Processor.None)))
+            if ((ImageFile != null) && (!SensorHub.DeviceProcessor.Equals(SensorHubObject.Processor.Unknown)))
             {
                 var ProcessorType = SensorHub.DeviceProcessor.ToString();
 
@@ -1297,7 +1297,7 @@ namespace GalneNor
         /// </summary>
         private static void PrintOffsets(SensorType_t sensor_type, int[] SensorOffsets)
         {
-            if (sensor_type.Equals(SensorType_t.Accelerometer))
+            if (sensor_type.Equals(SensorType_t.PRIMARY_ACCELEROMETER))
             {
                 try
                 {
@@ -1316,7 +1316,7 @@ namespace GalneNor
                 catch
                 {}
             }
-            else if (sensor_type.Equals(SensorType_t.Magnetometer))
+            else if (sensor_type.Equals(SensorType_t.PRIMARY_MAGNETOMETER))
             {
                 try
                 {
@@ -1389,7 +1389,7 @@ namespace GalneNor
             var retVal = false;
             // This is only an initial value. The parse call replaces it when the file is read
             // successfully.
-            SensorOrientation_t SensorOrientation = SensorOrientation_t.D0_TOP_PLUS_1_D1_X_PLUS_1_D2_Y_PLUS_1;
+            SensorOrientation_t SensorOrientation = SensorOrientation_t.LMN_000;
 
             if (FileManager.ParseMotionSensorOrientationCalibrationFile(SensorType, ref SensorOrientation))
             {
@@ -1398,7 +1398,7 @@ namespace GalneNor
                     // Waits before reading back, then compares. The set succeeds only when the
                     // value read back equals the value written.
                     System.Threading.Thread.Sleep(1000);
-                    SensorOrientation_t OrientationFlash = SensorOrientation_t.D0_TOP_PLUS_1_D1_X_PLUS_1_D2_Y_PLUS_1;
+                    SensorOrientation_t OrientationFlash = SensorOrientation_t.LMN_000;
                     if (ManufacturingClass.GetSensorOrientation(SensorType, ref OrientationFlash))
                     {
                         retVal = ((SensorOrientation).Equals(OrientationFlash));
@@ -1433,7 +1433,7 @@ namespace GalneNor
         private static bool CalibrateSensorOrientation(SensorType_t SensorType)
         {
             var retVal = false;
-            SensorOrientation_t SensorOrientation = SensorOrientation_t.D0_TOP_PLUS_1_D1_X_PLUS_1_D2_Y_PLUS_1;
+            SensorOrientation_t SensorOrientation = SensorOrientation_t.LMN_000;
 
             if (commandLineParameters.Contains(CommandLineParameter.GetCalibration))
             {
@@ -1678,22 +1678,22 @@ namespace GalneNor
             if (commandLineParameters.Contains(CommandLineParameter.GetCalibration))
             {
                 int[] SensorOffsets = { 0, 0, 0 };
-                retVal = GetSensorOffsets(SensorType_t.Gyrometer, ref SensorOffsets);
+                retVal = GetSensorOffsets(SensorType_t.PRIMARY_GYROMETER, ref SensorOffsets);
             }
             else if (commandLineParameters.Contains(CommandLineParameter.SetCalibration))
             {
-                retVal = SetSensorOffsets(SensorType_t.Gyrometer);
+                retVal = SetSensorOffsets(SensorType_t.PRIMARY_GYROMETER);
             }
             else if (commandLineParameters.Contains(CommandLineParameter.ClearCalibration))
             {
-                SensorType_t Sensor = SensorType_t.Gyrometer;
+                SensorType_t Sensor = SensorType_t.PRIMARY_GYROMETER;
                 int[] SensorOffsets = { 0, 0, 0 };
 
                 // Clearing writes zero offsets to the file and then loads that file, which
                 // overwrites any user file of the same name.
                 if (FileManager.CreateMotionSensorOffsetCalibrationFile(Sensor, SensorOffsets))
                 {
-                    retVal = SetSensorOffsets(SensorType_t.Gyrometer);
+                    retVal = SetSensorOffsets(SensorType_t.PRIMARY_GYROMETER);
                 }
             }
             else if (commandLineParameters.Contains(CommandLineParameter.GetStatus))
@@ -1702,7 +1702,7 @@ namespace GalneNor
                 // Adds -no_file for the rest of the run so that the status query does not create a
                 // file.
                 commandLineParameters.Add(CommandLineParameter.NoFileCreation);
-                retVal = GetSensorOffsets(SensorType_t.Gyrometer, ref SensorOffsets);
+                retVal = GetSensorOffsets(SensorType_t.PRIMARY_GYROMETER, ref SensorOffsets);
                 if (retVal)
                 {
                     // Any non-zero axis counts as calibrated. Offsets that are exactly zero on all
@@ -1756,7 +1756,7 @@ namespace GalneNor
                 }
                 if (retVal)
                 {
-                    PrintOffsets(SensorType_t.Gyrometer, SensorOffsets);
+                    PrintOffsets(SensorType_t.PRIMARY_GYROMETER, SensorOffsets);
                     if (!commandLineParameters.Contains(CommandLineParameter.PerformAutoCalibration))
                     {
                         Console.WriteLine("Write offset values to FLASH? (Y/N)");
@@ -1772,10 +1772,10 @@ namespace GalneNor
                     }
                     Console.WriteLine();
                     Console.WriteLine("Writing offset values to FLASH...");
-                    retVal = FileManager.CreateMotionSensorOffsetCalibrationFile(SensorType_t.Gyrometer, SensorOffsets);
+                    retVal = FileManager.CreateMotionSensorOffsetCalibrationFile(SensorType_t.PRIMARY_GYROMETER, SensorOffsets);
                     if (retVal)
                     {
-                        retVal = SetSensorOffsets(SensorType_t.Gyrometer);
+                        retVal = SetSensorOffsets(SensorType_t.PRIMARY_GYROMETER);
                     }
                 }
             }
@@ -1830,31 +1830,31 @@ namespace GalneNor
             if (commandLineParameters.Contains(CommandLineParameter.GetCalibration))
             {
                 int[] SensorOffsets = { 0, 0, 0 };
-                retVal = GetSensorOffsets(SensorType_t.SecondaryAccelerometer, ref SensorOffsets);
+                retVal = GetSensorOffsets(SensorType_t.SECONDARY_ACCELEROMETER, ref SensorOffsets);
                 // With -sixd, sensitivities are read after the offsets, and the sensitivity result
                 // replaces the offset result.
                 if (commandLineParameters.Contains(CommandLineParameter.PerformSixSidedAccelerometerCalibration))
                 {
                     uint[] SensorSensitivities = { 0, 0, 0 };
-                    retVal = GetSensorSensitivity(SensorType_t.SecondaryAccelerometer, ref SensorSensitivities);
+                    retVal = GetSensorSensitivity(SensorType_t.SECONDARY_ACCELEROMETER, ref SensorSensitivities);
                 }
             }
             else if (commandLineParameters.Contains(CommandLineParameter.SetCalibration))
             {
-                retVal = SetSensorOffsets(SensorType_t.SecondaryAccelerometer);
+                retVal = SetSensorOffsets(SensorType_t.SECONDARY_ACCELEROMETER);
                 if (commandLineParameters.Contains(CommandLineParameter.PerformSixSidedAccelerometerCalibration))
                 {
-                    retVal = SetSensorSensitivities(SensorType_t.SecondaryAccelerometer);
+                    retVal = SetSensorSensitivities(SensorType_t.SECONDARY_ACCELEROMETER);
                 }
             }
             else if (commandLineParameters.Contains(CommandLineParameter.ClearCalibration))
             {
-                SensorType_t Sensor = SensorType_t.SecondaryAccelerometer;
+                SensorType_t Sensor = SensorType_t.SECONDARY_ACCELEROMETER;
                 int[] SensorOffsets = { 0, 0, 0 };
 
                 if (FileManager.CreateMotionSensorOffsetCalibrationFile(Sensor, SensorOffsets))
                 {
-                    retVal = SetSensorOffsets(SensorType_t.SecondaryAccelerometer);
+                    retVal = SetSensorOffsets(SensorType_t.SECONDARY_ACCELEROMETER);
                 }
                 if (commandLineParameters.Contains(CommandLineParameter.PerformSixSidedAccelerometerCalibration))
                 {
@@ -1863,7 +1863,7 @@ namespace GalneNor
                     uint[] SensorSensitivity = { 1, 1, 1 };
                     if (FileManager.CreateAccelerometerSensitivityCalibrationFile(Sensor, SensorSensitivity))
                     {
-                        retVal = SetSensorSensitivities(SensorType_t.SecondaryAccelerometer);
+                        retVal = SetSensorSensitivities(SensorType_t.SECONDARY_ACCELEROMETER);
                     }
                 }
             }
@@ -1871,7 +1871,7 @@ namespace GalneNor
             {
                 int[] SensorOffsets = { 0, 0, 0 };
                 commandLineParameters.Add(CommandLineParameter.NoFileCreation);
-                retVal = GetSensorOffsets(SensorType_t.SecondaryAccelerometer, ref SensorOffsets);
+                retVal = GetSensorOffsets(SensorType_t.SECONDARY_ACCELEROMETER, ref SensorOffsets);
                 if (retVal)
                 {
                     var Status = SensorOffsets.Any(x => !x.Equals(0));
@@ -1944,7 +1944,7 @@ namespace GalneNor
                 }
                 if (retVal)
                 {
-                    PrintOffsets(SensorType_t.SecondaryAccelerometer, SensorOffsets);
+                    PrintOffsets(SensorType_t.SECONDARY_ACCELEROMETER, SensorOffsets);
                     if (!commandLineParameters.Contains(CommandLineParameter.PerformAutoCalibration))
                     {
                         Console.WriteLine("Write offset values to FLASH? (Y/N)");
@@ -1958,10 +1958,10 @@ namespace GalneNor
                     }
                     Console.WriteLine();
                     Console.WriteLine("Writing offset values to FLASH...");
-                    retVal = FileManager.CreateMotionSensorOffsetCalibrationFile(SensorType_t.SecondaryAccelerometer, SensorOffsets);
+                    retVal = FileManager.CreateMotionSensorOffsetCalibrationFile(SensorType_t.SECONDARY_ACCELEROMETER, SensorOffsets);
                     if (retVal && !screenDown)
                     {
-                        retVal = SetSensorOffsets(SensorType_t.SecondaryAccelerometer);
+                        retVal = SetSensorOffsets(SensorType_t.SECONDARY_ACCELEROMETER);
                     }
                     else
                     {
@@ -1981,36 +1981,36 @@ namespace GalneNor
             if (commandLineParameters.Contains(CommandLineParameter.GetCalibration))
             {
                 int[] SensorOffsets = { 0, 0, 0 };
-                retVal = GetSensorOffsets(SensorType_t.Accelerometer, ref SensorOffsets);
+                retVal = GetSensorOffsets(SensorType_t.PRIMARY_ACCELEROMETER, ref SensorOffsets);
                 if (commandLineParameters.Contains(CommandLineParameter.PerformSixSidedAccelerometerCalibration))
                 {
                     uint[] SensorSensitivities = { 0, 0, 0 };
-                    retVal = GetSensorSensitivity(SensorType_t.Accelerometer, ref SensorSensitivities);
+                    retVal = GetSensorSensitivity(SensorType_t.PRIMARY_ACCELEROMETER, ref SensorSensitivities);
                 }
             }
             else if (commandLineParameters.Contains(CommandLineParameter.SetCalibration))
             {
-                retVal = SetSensorOffsets(SensorType_t.Accelerometer);
+                retVal = SetSensorOffsets(SensorType_t.PRIMARY_ACCELEROMETER);
                 if (commandLineParameters.Contains(CommandLineParameter.PerformSixSidedAccelerometerCalibration))
                 {
-                    retVal = SetSensorSensitivities(SensorType_t.Accelerometer);
+                    retVal = SetSensorSensitivities(SensorType_t.PRIMARY_ACCELEROMETER);
                 }
             }
             else if (commandLineParameters.Contains(CommandLineParameter.ClearCalibration))
             {
-                SensorType_t Sensor = SensorType_t.Accelerometer;
+                SensorType_t Sensor = SensorType_t.PRIMARY_ACCELEROMETER;
                 int[] SensorOffsets = { 0, 0, 0 };
 
                 if (FileManager.CreateMotionSensorOffsetCalibrationFile(Sensor, SensorOffsets))
                 {
-                    retVal = SetSensorOffsets(SensorType_t.Accelerometer);
+                    retVal = SetSensorOffsets(SensorType_t.PRIMARY_ACCELEROMETER);
                 }
                 if (commandLineParameters.Contains(CommandLineParameter.PerformSixSidedAccelerometerCalibration))
                 {
                     uint[] SensorSensitivity = { 1, 1, 1 };
                     if (FileManager.CreateAccelerometerSensitivityCalibrationFile(Sensor, SensorSensitivity))
                     {
-                        retVal = SetSensorSensitivities(SensorType_t.Accelerometer);
+                        retVal = SetSensorSensitivities(SensorType_t.PRIMARY_ACCELEROMETER);
                     }
                 }
             }
@@ -2018,7 +2018,7 @@ namespace GalneNor
             {
                 int[] SensorOffsets = { 0, 0, 0 };
                 commandLineParameters.Add(CommandLineParameter.NoFileCreation);
-                retVal = GetSensorOffsets(SensorType_t.Accelerometer, ref SensorOffsets);
+                retVal = GetSensorOffsets(SensorType_t.PRIMARY_ACCELEROMETER, ref SensorOffsets);
                 if (retVal)
                 {
                     var Status = SensorOffsets.Any(x => !x.Equals(0));
@@ -2293,7 +2293,7 @@ namespace GalneNor
                         SensorSensitivities[0] = 1000000 / Convert.ToUInt32((SensorRange[0]));
                         SensorSensitivities[1] = 1000000 / Convert.ToUInt32((SensorRange[1]));
                         SensorSensitivities[2] = 1000000 / Convert.ToUInt32((SensorRange[2]));
-                        PrintSensitivity(SensorType_t.Accelerometer, SensorSensitivities);
+                        PrintSensitivity(SensorType_t.PRIMARY_ACCELEROMETER, SensorSensitivities);
                         if (!commandLineParameters.Contains(CommandLineParameter.PerformAutoCalibration))
                         {
                             Console.WriteLine("Write sensitivity values to FLASH? (Y/N)");
@@ -2309,16 +2309,16 @@ namespace GalneNor
                         }
                         Console.WriteLine();
                         Console.WriteLine("Writing sensitivity values to FLASH...");
-                        retVal = FileManager.CreateAccelerometerSensitivityCalibrationFile(SensorType_t.Accelerometer, SensorSensitivities);
+                        retVal = FileManager.CreateAccelerometerSensitivityCalibrationFile(SensorType_t.PRIMARY_ACCELEROMETER, SensorSensitivities);
                         if (retVal)
                         {
-                            retVal = SetSensorSensitivities(SensorType_t.Accelerometer);
+                            retVal = SetSensorSensitivities(SensorType_t.PRIMARY_ACCELEROMETER);
                         }
                     }
                 }
                 if (retVal)
                 {
-                    PrintOffsets(SensorType_t.Accelerometer, SensorOffsets);
+                    PrintOffsets(SensorType_t.PRIMARY_ACCELEROMETER, SensorOffsets);
                     if (!commandLineParameters.Contains(CommandLineParameter.PerformAutoCalibration))
                     {
                         Console.WriteLine("Write offset values to FLASH? (Y/N)");
@@ -2332,10 +2332,10 @@ namespace GalneNor
                     }
                     Console.WriteLine();
                     Console.WriteLine("Writing offset values to FLASH...");
-                    retVal = FileManager.CreateMotionSensorOffsetCalibrationFile(SensorType_t.Accelerometer, SensorOffsets);
+                    retVal = FileManager.CreateMotionSensorOffsetCalibrationFile(SensorType_t.PRIMARY_ACCELEROMETER, SensorOffsets);
                     if (retVal && !screenDown)
                     {
-                        retVal = SetSensorOffsets(SensorType_t.Accelerometer);
+                        retVal = SetSensorOffsets(SensorType_t.PRIMARY_ACCELEROMETER);
                     }
                     else
                     {
@@ -2359,7 +2359,7 @@ namespace GalneNor
             for (uint i = 0; i < NumberOfSamples; i++)
             {
                 var AxisData = new int[3];
-                if (retVal = ManufacturingClass.GetSensorOutput(SensorType_t.Accelerometer, ref AxisData))
+                if (retVal = ManufacturingClass.GetSensorOutput(SensorType_t.PRIMARY_ACCELEROMETER, ref AxisData))
                 {
                     AccelerometerData.Add(AxisData);
                 }
@@ -2378,7 +2378,7 @@ namespace GalneNor
             for (uint i = 0; i < NumberOfSamples; i++)
             {
                 var AxisData = new int[3];
-                if (retVal = ManufacturingClass.GetSensorOutput(SensorType_t.SecondaryAccelerometer, ref AxisData))
+                if (retVal = ManufacturingClass.GetSensorOutput(SensorType_t.SECONDARY_ACCELEROMETER, ref AxisData))
                 {
                     AccelerometerData.Add(AxisData);
                 }
@@ -2397,7 +2397,7 @@ namespace GalneNor
             for (uint i = 0; i < NumberOfSamples; i++)
             {
                 var AxisData = new int[3];
-                if (retVal = ManufacturingClass.GetSensorOutput(SensorType_t.Gyrometer, ref AxisData))
+                if (retVal = ManufacturingClass.GetSensorOutput(SensorType_t.PRIMARY_GYROMETER, ref AxisData))
                 {
                     GyrometerData.Add(AxisData);
                 }
@@ -2427,7 +2427,7 @@ namespace GalneNor
             {
                 var magnetometer_vector = new int[3];
 
-                if (retVal = ManufacturingClass.GetSensorOutput(SensorType_t.Magnetometer, ref magnetometer_vector))  
+                if (retVal = ManufacturingClass.GetSensorOutput(SensorType_t.PRIMARY_MAGNETOMETER, ref magnetometer_vector))  
                 { 
                     magnetometer_data.Add(magnetometer_vector); 
                 }
@@ -2457,7 +2457,7 @@ namespace GalneNor
             int[] _magnetometer_offset_old = { 0, 0, 0 };
 
             int time_delay_in_seconds = 10;
-            SensorType_t sensor_type = SensorType_t.Magnetometer;
+            SensorType_t sensor_type = SensorType_t.PRIMARY_MAGNETOMETER;
             uint time_delay = 0;
             // The default sampling time is 10 s. -slow sets 15 s and -fast sets 5 s.
             if (commandLineParameters.Contains(CommandLineParameter.SetCalibrationSpeedAsSlow)) { time_delay_in_seconds = 15; }
@@ -2715,7 +2715,7 @@ namespace GalneNor
         private static bool GetBarometerCalibration(ref int[] Offset)
         {
             var retVal = false;
-            if (retVal = ManufacturingClass.GetSensorOffset(SensorType_t.Barometer, ref Offset))
+            if (retVal = ManufacturingClass.GetSensorOffset(SensorType_t.BAROMETER, ref Offset))
             {
                 if (!commandLineParameters.Contains(CommandLineParameter.NoFileCreation))
                 {
@@ -2745,11 +2745,11 @@ namespace GalneNor
 
             if (FileManager.ParseBarometerOffsetCalibrationFileUsingOffset(ref Offset[0]))
             {
-                if (ManufacturingClass.SetSensorOffset(SensorType_t.Barometer, Offset))
+                if (ManufacturingClass.SetSensorOffset(SensorType_t.BAROMETER, Offset))
                 {
                     System.Threading.Thread.Sleep(1000);
                     int[] OffsetFlash = { 0 };
-                    if (ManufacturingClass.GetSensorOffset(SensorType_t.Barometer, ref OffsetFlash))
+                    if (ManufacturingClass.GetSensorOffset(SensorType_t.BAROMETER, ref OffsetFlash))
                     {
                         retVal = (Offset[0]).Equals(OffsetFlash[0]);
                         if (retVal)
@@ -2783,7 +2783,7 @@ namespace GalneNor
                     int[][] Pressure = { new int[2], new int[2], new int[2], new int[2], new int[2] };
                     for (int i = 0; i < 5; i++)
                     {
-                        if (!(retVal = ManufacturingClass.GetSensorOutput(SensorType_t.Barometer, ref Pressure[i])))
+                        if (!(retVal = ManufacturingClass.GetSensorOutput(SensorType_t.BAROMETER, ref Pressure[i])))
                         {
                             break;
                         }
@@ -2795,11 +2795,11 @@ namespace GalneNor
                         int Sum = Pressure[0][0] + Pressure[1][0] + Pressure[2][0] + Pressure[3][0] + Pressure[4][0];
                         int Average = Sum / 5;
                         Offset[0] = Average - Reference_Int;
-                        if (ManufacturingClass.SetSensorOffset(SensorType_t.Barometer, Offset))
+                        if (ManufacturingClass.SetSensorOffset(SensorType_t.BAROMETER, Offset))
                         {
                             System.Threading.Thread.Sleep(1000);
                             int[] OffsetFlash = { 0 };
-                            if (ManufacturingClass.GetSensorOffset(SensorType_t.Barometer, ref OffsetFlash))
+                            if (ManufacturingClass.GetSensorOffset(SensorType_t.BAROMETER, ref OffsetFlash))
                             {
                                 retVal = (Offset[0]).Equals(OffsetFlash[0]);
                                 if (retVal)
@@ -2859,7 +2859,7 @@ namespace GalneNor
             if (commandLineParameters.Contains(CommandLineParameter.GetCalibration))
             {
                 uint[] Sensitivity = { 0 };
-                if (ManufacturingClass.GetSensorSensitivity(SensorType_t.LightSensor, ref Sensitivity))
+                if (ManufacturingClass.GetSensorSensitivity(SensorType_t.LIGHT_SENSOR, ref Sensitivity))
                 {
                     retVal = ManufacturingClass.GetAlrCurve(AlrCurve);
                     if (retVal)
@@ -2882,7 +2882,7 @@ namespace GalneNor
                     // Convert.ToUInt32 rounds the scaled value to the nearest thousandth. A
                     // negative sensitivity throws OverflowException.
                     uint[] Sensitivity_UInt32 = { Convert.ToUInt32(Sensitivity * 1000) };
-                    if (ManufacturingClass.SetSensorSensitivity(SensorType_t.LightSensor, Sensitivity_UInt32))
+                    if (ManufacturingClass.SetSensorSensitivity(SensorType_t.LIGHT_SENSOR, Sensitivity_UInt32))
                     {
                         // The 1 s wait separates the sensitivity write from the curve write.
                         System.Threading.Thread.Sleep(1000);
@@ -2900,7 +2900,7 @@ namespace GalneNor
                         int[][] LightSensorData = { new int[4], new int[4], new int[4], new int[4], new int[4] };
                         for (int i = 0; i < 5; i++)
                         {
-                            if (!(retVal = ManufacturingClass.GetSensorOutput(SensorType_t.LightSensor, ref LightSensorData[i])))
+                            if (!(retVal = ManufacturingClass.GetSensorOutput(SensorType_t.LIGHT_SENSOR, ref LightSensorData[i])))
                             {
                                 break;
                             }
@@ -2914,7 +2914,7 @@ namespace GalneNor
                             // Sensitivity is reference divided by measured, in thousandths. For
                             // example, a reference of 500 and an average of 250 give 2000.
                             uint[] Sensitivity_UInt32 = { Convert.ToUInt32((Convert.ToDouble(Reference) / Convert.ToDouble(Average)) * 1000) };
-                            if (ManufacturingClass.SetSensorSensitivity(SensorType_t.LightSensor, Sensitivity_UInt32))
+                            if (ManufacturingClass.SetSensorSensitivity(SensorType_t.LIGHT_SENSOR, Sensitivity_UInt32))
                             {
                                 System.Threading.Thread.Sleep(1000);
                                 if (ManufacturingClass.SetAlrCurve(AlrCurve))
@@ -3206,7 +3206,7 @@ namespace GalneNor
 
             if (commandLineParameters.Contains(CommandLineParameter.PrimaryAccelerometer))
             {
-                retVal = SensorClass.HidePhysicalSensor(SensorType_t.Accelerometer);
+                retVal = SensorClass.HidePhysicalSensor(SensorType_t.PRIMARY_ACCELEROMETER);
                 // A 500 ms pause follows each hide request before the next request is sent to the
                 // hub.
                 System.Threading.Thread.Sleep(500);
@@ -3214,37 +3214,37 @@ namespace GalneNor
 
             if (commandLineParameters.Contains(CommandLineParameter.PrimaryGyrometer))
             {
-                retVal = SensorClass.HidePhysicalSensor(SensorType_t.Gyrometer);
+                retVal = SensorClass.HidePhysicalSensor(SensorType_t.PRIMARY_GYROMETER);
                 System.Threading.Thread.Sleep(500);
             }
 
             if (commandLineParameters.Contains(CommandLineParameter.PrimaryMagnetometer))
             {
-                retVal = SensorClass.HidePhysicalSensor(SensorType_t.Magnetometer);
+                retVal = SensorClass.HidePhysicalSensor(SensorType_t.PRIMARY_MAGNETOMETER);
                 System.Threading.Thread.Sleep(500);
             }
 
             if (commandLineParameters.Contains(CommandLineParameter.SecondaryAccelerometer))
             {
-                retVal = SensorClass.HidePhysicalSensor(SensorType_t.SecondaryAccelerometer);
+                retVal = SensorClass.HidePhysicalSensor(SensorType_t.SECONDARY_ACCELEROMETER);
                 System.Threading.Thread.Sleep(500);
             }
 
             if (commandLineParameters.Contains(CommandLineParameter.Barometer))
             {
-                retVal = SensorClass.HidePhysicalSensor(SensorType_t.Barometer);
+                retVal = SensorClass.HidePhysicalSensor(SensorType_t.BAROMETER);
                 System.Threading.Thread.Sleep(500);
             }
 
             if (commandLineParameters.Contains(CommandLineParameter.LightSensor))
             {
-                retVal = SensorClass.HidePhysicalSensor(SensorType_t.LightSensor);
+                retVal = SensorClass.HidePhysicalSensor(SensorType_t.LIGHT_SENSOR);
                 System.Threading.Thread.Sleep(500);
             }
 
             if (commandLineParameters.Contains(CommandLineParameter.ProximitySensor))
             {
-                retVal = SensorClass.HidePhysicalSensor(SensorType_t.ProximitySensor);
+                retVal = SensorClass.HidePhysicalSensor(SensorType_t.PROXIMITY_SENSOR);
                 System.Threading.Thread.Sleep(500);
             }
 
@@ -3257,49 +3257,49 @@ namespace GalneNor
 
             if (commandLineParameters.Contains(CommandLineParameter.HidAccelerometer))
             {
-                retVal = SensorClass.HideLogicalSensor(HidSensorType_t.HID_Accelerometer);
+                retVal = SensorClass.HideLogicalSensor(HidSensorType_t.HID_ACCELEROMETER);
                 System.Threading.Thread.Sleep(500);
             }
 
             if (commandLineParameters.Contains(CommandLineParameter.HidGyrometer))
             {
-                retVal = SensorClass.HideLogicalSensor(HidSensorType_t.HID_Gyrometer);
+                retVal = SensorClass.HideLogicalSensor(HidSensorType_t.HID_GYROMETER);
                 System.Threading.Thread.Sleep(500);
             }
 
             if (commandLineParameters.Contains(CommandLineParameter.HidCompass))
             {
-                retVal = SensorClass.HideLogicalSensor(HidSensorType_t.HID_Compass);
+                retVal = SensorClass.HideLogicalSensor(HidSensorType_t.HID_COMPASS);
                 System.Threading.Thread.Sleep(500);
             }
 
             if (commandLineParameters.Contains(CommandLineParameter.HidInclinometer))
             {
-                retVal = SensorClass.HideLogicalSensor(HidSensorType_t.HID_Inclinometer);
+                retVal = SensorClass.HideLogicalSensor(HidSensorType_t.HID_INCLINOMETER);
                 System.Threading.Thread.Sleep(500);
             }
 
             if (commandLineParameters.Contains(CommandLineParameter.HidOrientationSensor))
             {
-                retVal = SensorClass.HideLogicalSensor(HidSensorType_t.HID_OrientationSensor);
+                retVal = SensorClass.HideLogicalSensor(HidSensorType_t.HID_ORIENTATION_SENSOR);
                 System.Threading.Thread.Sleep(500);
             }
 
             if (commandLineParameters.Contains(CommandLineParameter.HidBarometer))
             {
-                retVal = SensorClass.HideLogicalSensor(HidSensorType_t.HID_Barometer);
+                retVal = SensorClass.HideLogicalSensor(HidSensorType_t.HID_BAROMETER);
                 System.Threading.Thread.Sleep(500);
             }
 
             if (commandLineParameters.Contains(CommandLineParameter.HidLightSensor))
             {
-                retVal = SensorClass.HideLogicalSensor(HidSensorType_t.HID_LightSensor);
+                retVal = SensorClass.HideLogicalSensor(HidSensorType_t.HID_LIGHT_SENSOR);
                 System.Threading.Thread.Sleep(500);
             }
 
             if (commandLineParameters.Contains(CommandLineParameter.HidProximitySensor))
             {
-                retVal = SensorClass.HideLogicalSensor(HidSensorType_t.HID_ProximitySensor);
+                retVal = SensorClass.HideLogicalSensor(HidSensorType_t.HID_PROXIMITY_SENSOR);
                 System.Threading.Thread.Sleep(500);
             }
 
@@ -3316,43 +3316,43 @@ namespace GalneNor
             {
                 if (commandLineParameters.Contains(CommandLineParameter.PrimaryAccelerometer))
                 {
-                    retVal = SensorClass.UnHidePhysicalSensor(SensorType_t.Accelerometer);
+                    retVal = SensorClass.UnHidePhysicalSensor(SensorType_t.PRIMARY_ACCELEROMETER);
                     System.Threading.Thread.Sleep(500);
                 }
 
                 if (commandLineParameters.Contains(CommandLineParameter.PrimaryGyrometer))
                 {
-                    retVal = SensorClass.UnHidePhysicalSensor(SensorType_t.Gyrometer);
+                    retVal = SensorClass.UnHidePhysicalSensor(SensorType_t.PRIMARY_GYROMETER);
                     System.Threading.Thread.Sleep(500);
                 }
 
                 if (commandLineParameters.Contains(CommandLineParameter.PrimaryMagnetometer))
                 {
-                    retVal = SensorClass.UnHidePhysicalSensor(SensorType_t.Magnetometer);
+                    retVal = SensorClass.UnHidePhysicalSensor(SensorType_t.PRIMARY_MAGNETOMETER);
                     System.Threading.Thread.Sleep(500);
                 }
 
                 if (commandLineParameters.Contains(CommandLineParameter.SecondaryAccelerometer))
                 {
-                    retVal = SensorClass.UnHidePhysicalSensor(SensorType_t.SecondaryAccelerometer);
+                    retVal = SensorClass.UnHidePhysicalSensor(SensorType_t.SECONDARY_ACCELEROMETER);
                     System.Threading.Thread.Sleep(500);
                 }
 
                 if (commandLineParameters.Contains(CommandLineParameter.Barometer))
                 {
-                    retVal = SensorClass.UnHidePhysicalSensor(SensorType_t.Barometer);
+                    retVal = SensorClass.UnHidePhysicalSensor(SensorType_t.BAROMETER);
                     System.Threading.Thread.Sleep(500);
                 }
 
                 if (commandLineParameters.Contains(CommandLineParameter.LightSensor))
                 {
-                    retVal = SensorClass.UnHidePhysicalSensor(SensorType_t.LightSensor);
+                    retVal = SensorClass.UnHidePhysicalSensor(SensorType_t.LIGHT_SENSOR);
                     System.Threading.Thread.Sleep(500);
                 }
 
                 if (commandLineParameters.Contains(CommandLineParameter.ProximitySensor))
                 {
-                    retVal = SensorClass.UnHidePhysicalSensor(SensorType_t.ProximitySensor);
+                    retVal = SensorClass.UnHidePhysicalSensor(SensorType_t.PROXIMITY_SENSOR);
                     System.Threading.Thread.Sleep(500);
                 }
             }
@@ -3360,49 +3360,49 @@ namespace GalneNor
             {
                 if (commandLineParameters.Contains(CommandLineParameter.HidAccelerometer))
                 {
-                    retVal = SensorClass.UnHideLogicalSensor(HidSensorType_t.HID_Accelerometer);
+                    retVal = SensorClass.UnHideLogicalSensor(HidSensorType_t.HID_ACCELEROMETER);
                     System.Threading.Thread.Sleep(500);
                 }
 
                 if (commandLineParameters.Contains(CommandLineParameter.HidGyrometer))
                 {
-                    retVal = SensorClass.UnHideLogicalSensor(HidSensorType_t.HID_Gyrometer);
+                    retVal = SensorClass.UnHideLogicalSensor(HidSensorType_t.HID_GYROMETER);
                     System.Threading.Thread.Sleep(500);
                 }
 
                 if (commandLineParameters.Contains(CommandLineParameter.HidCompass))
                 {
-                    retVal = SensorClass.UnHideLogicalSensor(HidSensorType_t.HID_Compass);
+                    retVal = SensorClass.UnHideLogicalSensor(HidSensorType_t.HID_COMPASS);
                     System.Threading.Thread.Sleep(500);
                 }
 
                 if (commandLineParameters.Contains(CommandLineParameter.HidInclinometer))
                 {
-                    retVal = SensorClass.UnHideLogicalSensor(HidSensorType_t.HID_Inclinometer);
+                    retVal = SensorClass.UnHideLogicalSensor(HidSensorType_t.HID_INCLINOMETER);
                     System.Threading.Thread.Sleep(500);
                 }
 
                 if (commandLineParameters.Contains(CommandLineParameter.HidOrientationSensor))
                 {
-                    retVal = SensorClass.UnHideLogicalSensor(HidSensorType_t.HID_OrientationSensor);
+                    retVal = SensorClass.UnHideLogicalSensor(HidSensorType_t.HID_ORIENTATION_SENSOR);
                     System.Threading.Thread.Sleep(500);
                 }
 
                 if (commandLineParameters.Contains(CommandLineParameter.HidBarometer))
                 {
-                    retVal = SensorClass.UnHideLogicalSensor(HidSensorType_t.HID_Barometer);
+                    retVal = SensorClass.UnHideLogicalSensor(HidSensorType_t.HID_BAROMETER);
                     System.Threading.Thread.Sleep(500);
                 }
 
                 if (commandLineParameters.Contains(CommandLineParameter.HidLightSensor))
                 {
-                    retVal = SensorClass.UnHideLogicalSensor(HidSensorType_t.HID_LightSensor);
+                    retVal = SensorClass.UnHideLogicalSensor(HidSensorType_t.HID_LIGHT_SENSOR);
                     System.Threading.Thread.Sleep(500);
                 }
 
                 if (commandLineParameters.Contains(CommandLineParameter.HidProximitySensor))
                 {
-                    retVal = SensorClass.UnHideLogicalSensor(HidSensorType_t.HID_ProximitySensor);
+                    retVal = SensorClass.UnHideLogicalSensor(HidSensorType_t.HID_PROXIMITY_SENSOR);
                     System.Threading.Thread.Sleep(500);
                 }
             }
@@ -3424,7 +3424,7 @@ namespace GalneNor
             // in the calculation.
             for (int i = 0; i < 10; i++)
             {
-                if (ManufacturingClass.GetSensorOutput(SensorType_t.LightSensor, ref RGBW))
+                if (ManufacturingClass.GetSensorOutput(SensorType_t.LIGHT_SENSOR, ref RGBW))
                 {
                     Console.WriteLine("Reading Number " + i.ToString());
                     Console.WriteLine("R: " + RGBW[0].ToString());
