@@ -104,6 +104,9 @@ static void sensor_request(const uint8_t *req)
     case 0x1F: /* GetProcessorType */
         reply[4] = is("processor", "L151") ? 0x4C : 0x46;
         break;
+    case 0x63: /* SwitchMode: the hub restarts in its bootloader */
+        put("mode", "bootloader");
+        break;
     case 0x88: /* GetSensors 0x04: the light sensor model, zero-terminated */
         for (int i = find("sensor", 0); i >= 0; i = find("sensor", i + 1)) {
             char model[LINE_SIZE];
@@ -111,6 +114,85 @@ static void sensor_request(const uint8_t *req)
             if (sscanf(lines[i], " sensor %d %200s", &index, model) == 2 && index == 7)
                 snprintf((char *)reply + 4, REPORT_SIZE - 4, "%s", model);
         }
+        break;
+    }
+}
+
+/* ---- bootloader interface, report id 0: UpdateClass.HidUpdaterCommand_t and BootloaderState_t ---- */
+
+enum { DEFAULT_STATE = 1, INCORRECT_DATA_INDEX = 3, INCORRECT_CRC = 7, CRC_CALCULATED = 8 };
+static uint8_t image[111 * 1024];
+static int image_size, next_page = 1, next_packet = 1, state = DEFAULT_STATE;
+static uint16_t image_crc;
+
+/* The CRC that UpdateClass.CalculateOldCRC computes: polynomial 0x8005, message bits most
+ * significant first, then zero bits until 15 shifts have found no data. */
+static uint16_t old_crc(const uint8_t *data, int size)
+{
+    uint16_t crc = 0;
+    uint8_t remaining = 0, message = 0, bit = 7;
+    int read = 0, position = 0;
+    while (remaining < 15) {
+        if (crc < 0x8000) {
+            crc = (uint16_t)(crc << 1);
+            if (position < size && !read) {
+                message = data[position++];
+                read = 1;
+            } else if (position == size && !read) {
+                remaining++;
+            }
+            if (read && bit != 255) crc = (uint16_t)(crc + ((message >> bit--) & 1));
+            if (read && bit == 255) {
+                bit = 7;
+                read = 0;
+            }
+        } else {
+            crc ^= 0x8005;
+        }
+    }
+    return crc;
+}
+
+static void bootloader_request(const uint8_t *req)
+{
+    char version[8];
+    switch (req[1]) {
+    case 1: { /* SendFirmwareImageData: page, packet (1-18), data and checksum */
+        int size = req[3] == 18 ? 21 : 59;
+        uint8_t sum = 0;
+        if (req[2] != next_page || req[3] != next_packet || image_size + size > (int)sizeof image) {
+            state = INCORRECT_DATA_INDEX;
+            break;
+        }
+        for (int i = 0; i <= size; i++) sum += req[4 + i];
+        if (sum != 0) {
+            state = INCORRECT_CRC;
+            break;
+        }
+        memcpy(image + image_size, req + 4, (size_t)size);
+        image_size += size;
+        if (++next_packet > 18) {
+            next_packet = 1;
+            next_page++;
+        }
+        break;
+    }
+    case 2: /* EraseFlash */
+        image_size = 0;
+        next_page = next_packet = 1;
+        state = DEFAULT_STATE;
+        break;
+    case 3: /* ReturnCrc */
+        image_crc = old_crc(image, image_size);
+        state = CRC_CALCULATED;
+        break;
+    case 4: /* SwitchToSensorMode */
+        put("mode", "sensor");
+        break;
+    case 5: /* LockFlash: the image becomes the firmware, its first two bytes the version */
+        if (image_size < 2) break;
+        snprintf(version, sizeof version, "%02X%02X", image[1], image[0]);
+        put("firmware", version);
         break;
     }
 }
@@ -179,6 +261,7 @@ int HidD_SetOutputReport(intptr_t handle, uint8_t *buffer, int length)
 {
     if (length < REPORT_SIZE) return 0;
     if (handle == SENSOR_HANDLE && buffer[0] == 0x0E) sensor_request(buffer);
+    else if (handle == BOOTLOADER_HANDLE && buffer[0] == 0) bootloader_request(buffer);
     else return 0;
     return 1;
 }
@@ -187,5 +270,19 @@ int HidD_GetInputReport(intptr_t handle, uint8_t *buffer, int length)
 {
     if (handle != SENSOR_HANDLE || length < REPORT_SIZE) return 0;
     memcpy(buffer, reply, REPORT_SIZE);
+    return 1;
+}
+
+/* The bootloader state, with the CRC once it is calculated; a state other than Default is
+ * reported once. */
+int HidD_GetFeature(intptr_t handle, uint8_t *buffer, int length)
+{
+    if (handle != BOOTLOADER_HANDLE || length < 4) return 0;
+    buffer[1] = (uint8_t)state;
+    if (state == CRC_CALCULATED) {
+        buffer[2] = image_crc & 0xFF;
+        buffer[3] = image_crc >> 8;
+    }
+    state = DEFAULT_STATE;
     return 1;
 }

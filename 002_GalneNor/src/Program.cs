@@ -1206,7 +1206,7 @@ namespace GalneNor
             // Characters 10 to 19 of the bare file name must equal "HIDover" plus the connection
             // name, ignoring case. For example, with the connection I2C they must read
             // "HIDoverI2C". A name shorter than 20 characters makes Substring throw.
-            return ImageFile.Name.Split('\\').ToList().Last().Substring(10, 10).Equals("HIDover" + SensorHubObject.DeviceConnection.ToString(), StringComparison.OrdinalIgnoreCase);
+            return Path.GetFileName(ImageFile.Name).Substring(10, 10).Equals("HIDover" + SensorHubObject.DeviceConnection.ToString(), StringComparison.OrdinalIgnoreCase);
         }
 
         /// <summary>
@@ -1218,7 +1218,7 @@ namespace GalneNor
         private static bool CheckProcessor(string ProcessorType, FileStream ImageFile)
         {
             // The bare file name must start with the processor enum name, ignoring case.
-            return ImageFile.Name.Split('\\').ToList().Last().StartsWith(ProcessorType, StringComparison.OrdinalIgnoreCase);
+            return Path.GetFileName(ImageFile.Name).StartsWith(ProcessorType, StringComparison.OrdinalIgnoreCase);
         }
         #endregion
 
@@ -1238,7 +1238,7 @@ namespace GalneNor
             var retVal = false;
             Version = 0;
 
-            FileName = FileName.Split('\\').ToList().Last();
+            FileName = Path.GetFileName(FileName);
             // Removes a four-character extension such as ".hex".
             FileName = FileName.Remove(FileName.Length - 4, 4);
             if (FileName.ToUpper().Contains("_EB"))
