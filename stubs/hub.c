@@ -92,6 +92,52 @@ static unsigned hex(const char *key) { return (unsigned)strtoul(get(key), NULL, 
 
 /* ---- sensor interface, report 0x0E ---- */
 
+static int output_turn[8];
+
+/* ManufacturingClass 0x67: byte 2 the command, byte 3 the operation id; the reply has the status
+ * 1 in byte 4 and the data from byte 5. */
+static void manufacturing_request(const uint8_t *req)
+{
+    char key[16], value[LINE_SIZE] = "";
+    uint8_t command = req[2];
+    reply[4] = 1;
+    if (command >= 0x90 && command <= 0x95) { /* the next "output n" reading, as GetSensorOutput reads it */
+        int n = command - 0x90, count = 0, values[4] = { 0 };
+        for (int i = find("output", 0); i >= 0; i = find("output", i + 1)) {
+            int index;
+            if (sscanf(lines[i], " output %d", &index) == 1 && index == n) count++;
+        }
+        for (int i = find("output", 0), k = 0; count > 0 && i >= 0; i = find("output", i + 1)) {
+            int index;
+            if (sscanf(lines[i], " output %d %d %d %d %d", &index, &values[0], &values[1], &values[2], &values[3]) >= 1 &&
+                index == n && k++ == output_turn[n] % count)
+                break;
+        }
+        output_turn[n]++;
+        if (n == 4) { /* barometer: a 4-byte and a 2-byte value */
+            memcpy(reply + 5, &values[0], 4);
+            reply[9] = values[1] & 0xFF;
+            reply[10] = (values[1] >> 8) & 0xFF;
+        } else if (n == 5) { /* light sensor: four 2-byte values */
+            for (int v = 0; v < 4; v++) {
+                reply[5 + 2 * v] = values[v] & 0xFF;
+                reply[6 + 2 * v] = (values[v] >> 8) & 0xFF;
+            }
+        } else { /* motion sensors: three 4-byte values */
+            memcpy(reply + 5, values, 12);
+        }
+        return;
+    }
+    snprintf(key, sizeof key, "set 67-%02X", command & 0x7F);
+    if (command < 0x80) { /* a set: keep bytes 5-20 */
+        for (int i = 5; i <= 20; i++) snprintf(value + strlen(value), sizeof value - strlen(value), "%s%02X", i > 5 ? " " : "", req[i]);
+        put(key, value);
+    } else { /* the same command with bit 7: what was kept, zeros if nothing */
+        const char *kept = get(key);
+        for (int i = 5; i <= 20 && *kept; i++) reply[i] = (uint8_t)strtoul(kept, (char **)&kept, 16);
+    }
+}
+
 static void sensor_request(const uint8_t *req)
 {
     memset(reply, 0, sizeof reply);
@@ -103,6 +149,9 @@ static void sensor_request(const uint8_t *req)
         break;
     case 0x1F: /* GetProcessorType */
         reply[4] = is("processor", "L151") ? 0x4C : 0x46;
+        break;
+    case 0x67:
+        manufacturing_request(req);
         break;
     case 0x63: /* SwitchMode: the hub restarts in its bootloader */
         put("mode", "bootloader");
