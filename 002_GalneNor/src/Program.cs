@@ -980,7 +980,10 @@ namespace GalneNor
                             // produce output before calibration reads it.
                             ManufacturingClass.PowerOnAllSensors();
                             System.Threading.Thread.Sleep(500);
-                            retVal = LightSensorCalibration();
+                            if (!LightSensorCalibration())
+                            {
+                                exitCode.SetCommandFailureError();
+                            }
                             ManufacturingClass.PowerOffAllSensors();
                         }
                     }
@@ -988,7 +991,10 @@ namespace GalneNor
                     {
                         ManufacturingClass.PowerOnAllSensors();
                         System.Threading.Thread.Sleep(500);
-                        retVal = BarometerCalibration();
+                        if (!BarometerCalibration())
+                        {
+                            exitCode.SetCommandFailureError();
+                        }
                         ManufacturingClass.PowerOffAllSensors();
                     }
                     else if (mainArgument.Equals(CommandLineMainArgument.CalibrateLidAngle))
@@ -2886,7 +2892,7 @@ namespace GalneNor
                     {
                         // The 1 s wait separates the sensitivity write from the curve write.
                         System.Threading.Thread.Sleep(1000);
-                        if (ManufacturingClass.SetAlrCurve(AlrCurve))
+                        if (retVal = ManufacturingClass.SetAlrCurve(AlrCurve))
                         {
                             PrintLightSensorCalibrationParameters(Convert.ToDouble(Convert.ToDouble(Sensitivity_UInt32[0]) / 1000), AlrCurve);
                         }
