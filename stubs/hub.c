@@ -87,6 +87,21 @@ static void put(const char *key, const char *value)
     save();
 }
 
+/* A kept value: n bytes as hex words. */
+static void put_bytes(const char *key, const uint8_t *bytes, int n)
+{
+    char value[LINE_SIZE] = "";
+    for (int i = 0; i < n; i++) snprintf(value + strlen(value), sizeof value - strlen(value), "%s%02X", i ? " " : "", bytes[i]);
+    put(key, value);
+}
+
+/* Reads up to n kept bytes; the rest are left as they are. */
+static void get_bytes(const char *key, uint8_t *bytes, int n)
+{
+    const char *kept = get(key);
+    for (int i = 0; i < n && *kept; i++) bytes[i] = (uint8_t)strtoul(kept, (char **)&kept, 16);
+}
+
 static int is(const char *key, const char *value) { return strcmp(get(key), value) == 0; }
 static unsigned hex(const char *key) { return (unsigned)strtoul(get(key), NULL, 16); }
 
@@ -98,7 +113,7 @@ static int output_turn[8];
  * 1 in byte 4 and the data from byte 5. */
 static void manufacturing_request(const uint8_t *req)
 {
-    char key[16], value[LINE_SIZE] = "";
+    char key[16];
     uint8_t command = req[2];
     reply[4] = 1;
     if (command >= 0x90 && command <= 0x95) { /* the next "output n" reading, as GetSensorOutput reads it */
@@ -129,13 +144,35 @@ static void manufacturing_request(const uint8_t *req)
         return;
     }
     snprintf(key, sizeof key, "set 67-%02X", command & 0x7F);
-    if (command < 0x80) { /* a set: keep bytes 5-20 */
-        for (int i = 5; i <= 20; i++) snprintf(value + strlen(value), sizeof value - strlen(value), "%s%02X", i > 5 ? " " : "", req[i]);
-        put(key, value);
-    } else { /* the same command with bit 7: what was kept, zeros if nothing */
-        const char *kept = get(key);
-        for (int i = 5; i <= 20 && *kept; i++) reply[i] = (uint8_t)strtoul(kept, (char **)&kept, 16);
+    if (command < 0x80) put_bytes(key, req + 5, 16); /* a set: keep bytes 5-20 */
+    else get_bytes(key, reply + 5, 16);             /* the same command with bit 7: what was kept */
+}
+
+/* SensorClass 0x30: byte 2 the sensor or feature, byte 3 the operation. A setting is kept under
+ * the operation that reads it back, which answers with it from byte 4: a flag (and for an enable
+ * bytes 4-7 of the request), or bytes 4-7 of a value. */
+static void settings_request(const uint8_t *req)
+{
+    static const int pairs[][3] = { { -1, 186, 171 }, { -1, 202, 172 }, { -1, 189, 219 }, { -1, 32, 33 }, { 3, 16, 17 } };
+    int feature = req[2], operation = req[3], reader = -1, flag = -1;
+    uint8_t value[5] = { 0 };
+    char key[24];
+    if (operation <= 1) { reader = 2; flag = operation; }
+    else if (operation == 3 || operation == 4) { reader = 5; flag = operation == 4; }
+    else if (feature == 1 && (operation == 0x10 || operation == 0x11)) { reader = 0x12; flag = operation == 0x11; }
+    else if (operation == 173 || operation == 218) { reader = 221; flag = operation == 173; }
+    for (int i = 0; i < 5; i++)
+        if ((pairs[i][0] < 0 || pairs[i][0] == feature) && pairs[i][1] == operation) reader = pairs[i][2];
+    if (reader >= 0) {
+        snprintf(key, sizeof key, "set 30-%02X-%02X", feature, reader);
+        get_bytes(key, value, 5);
+        if (flag < 0) memcpy(value, req + 4, 4);
+        else value[0] = (uint8_t)flag;
+        if (flag == 1) memcpy(value + 1, req + 4, 4);
+        put_bytes(key, value, flag < 0 ? 4 : 5);
     }
+    snprintf(key, sizeof key, "set 30-%02X-%02X", feature, operation);
+    get_bytes(key, reply + 4, 5);
 }
 
 static void sensor_request(const uint8_t *req)
@@ -153,6 +190,15 @@ static void sensor_request(const uint8_t *req)
     case 0x67:
         manufacturing_request(req);
         break;
+    case 0x30:
+        settings_request(req);
+        break;
+    case 0x0F: { /* byte 2: 0x80 hides, 0x00 unhides physical sensor byte 3; 0x81, 0x01 the hid sensor */
+        char key[32];
+        snprintf(key, sizeof key, "hidden %s %d", (req[2] & 1) ? "hid" : "physical", req[3]);
+        put(key, (req[2] & 0x80) ? "" : NULL);
+        break;
+    }
     case 0x63: /* SwitchMode: the hub restarts in its bootloader */
         put("mode", "bootloader");
         break;

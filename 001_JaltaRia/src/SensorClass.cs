@@ -390,7 +390,7 @@ namespace JaltaRia
 
             using (SafeFileHandle SensorHandle = SensorHubObject.GetSensorHandle())
             {
-                if (!SensorHandle.Equals(null))
+                if (SensorHandle != null)
                 {
                     SensorHubObject.SensorHidObject.OutputReportBuffer[0] = ControlNodeReportId; //Report ID.
                     SensorHubObject.SensorHidObject.OutputReportBuffer[1] = Convert.ToByte(ControlNodeCommand_t.CalibrationStatus);
@@ -423,7 +423,7 @@ namespace JaltaRia
 
             using (SafeFileHandle SensorHandle = SensorHubObject.GetSensorHandle())
             {
-                if (!SensorHandle.Equals(null))
+                if (SensorHandle != null)
                 {
                     SensorHubObject.SensorHidObject.OutputReportBuffer[0] = ControlNodeReportId; //Report ID.
                     SensorHubObject.SensorHidObject.OutputReportBuffer[1] = Convert.ToByte(ControlNodeCommand_t.CalibrationStatus);
@@ -535,7 +535,7 @@ namespace JaltaRia
 
             using (SafeFileHandle SensorHandle = SensorHubObject.GetSensorHandle())
             {
-                if (!SensorHandle.Equals(null))
+                if (SensorHandle != null)
                 {
                     SensorHubObject.SensorHidObject.OutputReportBuffer[0] = ControlNodeReportId; //Report ID.
                     SensorHubObject.SensorHidObject.OutputReportBuffer[1] = Convert.ToByte(ControlNodeCommand_t.CalibrationStatus);
@@ -562,7 +562,7 @@ namespace JaltaRia
 
             using (SafeFileHandle SensorHandle = SensorHubObject.GetSensorHandle())
             {
-                if (!SensorHandle.Equals(null))
+                if (SensorHandle != null)
                 {
                     SensorHubObject.SensorHidObject.OutputReportBuffer[0] = ControlNodeReportId; //Report ID.
                     SensorHubObject.SensorHidObject.OutputReportBuffer[1] = Convert.ToByte(ControlNodeCommand_t.CalibrationStatus);
@@ -589,7 +589,7 @@ namespace JaltaRia
 
             using (SafeFileHandle SensorHandle = SensorHubObject.GetSensorHandle())
             {
-                if (!SensorHandle.Equals(null))
+                if (SensorHandle != null)
                 {
                     SensorHubObject.SensorHidObject.OutputReportBuffer[0] = ControlNodeReportId; //Report ID.
                     SensorHubObject.SensorHidObject.OutputReportBuffer[1] = Convert.ToByte(ControlNodeCommand_t.CalibrationStatus);
@@ -631,7 +631,7 @@ namespace JaltaRia
 
             using (SafeFileHandle SensorHandle = SensorHubObject.GetSensorHandle())
             {
-                if (!SensorHandle.Equals(null))
+                if (SensorHandle != null)
                 {
                     SensorHubObject.SensorHidObject.OutputReportBuffer[0] = ControlNodeReportId; //Report ID.
                     SensorHubObject.SensorHidObject.OutputReportBuffer[1] = Convert.ToByte(ControlNodeCommand_t.CalibrationStatus);
@@ -662,7 +662,7 @@ namespace JaltaRia
 
             using (SafeFileHandle SensorHandle = SensorHubObject.GetSensorHandle())
             {
-                if (!SensorHandle.Equals(null))
+                if (SensorHandle != null)
                 {
                     SensorHubObject.SensorHidObject.OutputReportBuffer[0] = ControlNodeReportId; //Report ID.
                     SensorHubObject.SensorHidObject.OutputReportBuffer[1] = Convert.ToByte(ControlNodeCommand_t.CalibrationStatus);
@@ -689,7 +689,7 @@ namespace JaltaRia
 
             using (SafeFileHandle SensorHandle = SensorHubObject.GetSensorHandle())
             {
-                if (!SensorHandle.Equals(null))
+                if (SensorHandle != null)
                 {
                     SensorHubObject.SensorHidObject.OutputReportBuffer[0] = ControlNodeReportId; //Report ID.
                     SensorHubObject.SensorHidObject.OutputReportBuffer[1] = Convert.ToByte(ControlNodeCommand_t.CalibrationStatus);
@@ -727,7 +727,7 @@ namespace JaltaRia
 
             using (SafeFileHandle SensorHandle = SensorHubObject.GetSensorHandle())
             {
-                if (!SensorHandle.Equals(null))
+                if (SensorHandle != null)
                 {
                     SensorHubObject.SensorHidObject.OutputReportBuffer[0] = ControlNodeReportId; //Report ID.
                     SensorHubObject.SensorHidObject.OutputReportBuffer[1] = Convert.ToByte(ControlNodeCommand_t.CalibrationStatus);
@@ -754,7 +754,7 @@ namespace JaltaRia
 
             using (SafeFileHandle SensorHandle = SensorHubObject.GetSensorHandle())
             {
-                if (!SensorHandle.Equals(null))
+                if (SensorHandle != null)
                 {
                     SensorHubObject.SensorHidObject.OutputReportBuffer[0] = ControlNodeReportId; //Report ID.
                     SensorHubObject.SensorHidObject.OutputReportBuffer[1] = Convert.ToByte(ControlNodeCommand_t.CalibrationStatus);
@@ -781,7 +781,7 @@ namespace JaltaRia
 
             using (SafeFileHandle SensorHandle = SensorHubObject.GetSensorHandle())
             {
-                if (!SensorHandle.Equals(null))
+                if (SensorHandle != null)
                 {
                     SensorHubObject.SensorHidObject.OutputReportBuffer[0] = ControlNodeReportId; //Report ID.
                     SensorHubObject.SensorHidObject.OutputReportBuffer[1] = Convert.ToByte(ControlNodeCommand_t.CalibrationStatus);
@@ -821,7 +821,7 @@ namespace JaltaRia
 
             using (SafeFileHandle SensorHandle = SensorHubObject.GetSensorHandle())
             {
-                if (!SensorHandle.Equals(null))
+                if (SensorHandle != null)
                 {
                     SensorHubObject.SensorHidObject.OutputReportBuffer[0] = ControlNodeReportId; //Report ID.
                     SensorHubObject.SensorHidObject.OutputReportBuffer[1] = Convert.ToByte(ControlNodeCommand_t.CalibrationStatus);
@@ -848,7 +848,7 @@ namespace JaltaRia
 
             using (SafeFileHandle SensorHandle = SensorHubObject.GetSensorHandle())
             {
-                if (!SensorHandle.Equals(null))
+                if (SensorHandle != null)
                 {
                     SensorHubObject.SensorHidObject.OutputReportBuffer[0] = ControlNodeReportId; //Report ID.
                     SensorHubObject.SensorHidObject.OutputReportBuffer[1] = Convert.ToByte(ControlNodeCommand_t.CalibrationStatus);
@@ -875,7 +875,7 @@ namespace JaltaRia
 
             using (SafeFileHandle SensorHandle = SensorHubObject.GetSensorHandle())
             {
-                if (!SensorHandle.Equals(null))
+                if (SensorHandle != null)
                 {
                     SensorHubObject.SensorHidObject.OutputReportBuffer[0] = ControlNodeReportId; //Report ID.
                     SensorHubObject.SensorHidObject.OutputReportBuffer[1] = Convert.ToByte(ControlNodeCommand_t.CalibrationStatus);
@@ -911,7 +911,7 @@ namespace JaltaRia
 
             using (SafeFileHandle SensorHandle = SensorHubObject.GetSensorHandle())
             {
-                if (!SensorHandle.Equals(null))
+                if (SensorHandle != null)
                 {
                     SensorHubObject.SensorHidObject.OutputReportBuffer[0] = ControlNodeReportId; //Report ID.
                     SensorHubObject.SensorHidObject.OutputReportBuffer[1] = Convert.ToByte(ControlNodeCommand_t.CalibrationStatus);
@@ -940,7 +940,7 @@ namespace JaltaRia
     		
 	        using (SafeFileHandle SensorHandle = SensorHubObject.GetSensorHandle())
 	        {
-		        if (!SensorHandle.Equals(null))
+		        if (SensorHandle != null)
 		        {
                     SensorHubObject.SensorHidObject.OutputReportBuffer[0] = ControlNodeReportId; //Report ID.
 			        SensorHubObject.SensorHidObject.OutputReportBuffer[1] = Convert.ToByte(ControlNodeCommand_t.CalibrationStatus);
@@ -976,7 +976,7 @@ namespace JaltaRia
 
             using (SafeFileHandle SensorHandle = SensorHubObject.GetSensorHandle())
             {
-                if (!SensorHandle.Equals(null))
+                if (SensorHandle != null)
                 {
                     SensorHubObject.SensorHidObject.OutputReportBuffer[0] = ControlNodeReportId; //Report ID.
                     SensorHubObject.SensorHidObject.OutputReportBuffer[1] = Convert.ToByte(ControlNodeCommand_t.CalibrationStatus);
@@ -1097,7 +1097,7 @@ namespace JaltaRia
 
             using (SafeFileHandle SensorHandle = SensorHubObject.GetSensorHandle())
             {
-                if (!SensorHandle.Equals(null))
+                if (SensorHandle != null)
                 {
                     SensorHubObject.SensorHidObject.OutputReportBuffer[0] = ControlNodeReportId; //Report ID.
                     SensorHubObject.SensorHidObject.OutputReportBuffer[1] = Convert.ToByte(ControlNodeCommand_t.CalibrationStatus);
@@ -1124,7 +1124,7 @@ namespace JaltaRia
 
             using (SafeFileHandle SensorHandle = SensorHubObject.GetSensorHandle())
             {
-                if (!SensorHandle.Equals(null))
+                if (SensorHandle != null)
                 {
                     SensorHubObject.SensorHidObject.OutputReportBuffer[0] = ControlNodeReportId; //Report ID.
                     SensorHubObject.SensorHidObject.OutputReportBuffer[1] = Convert.ToByte(ControlNodeCommand_t.CalibrationStatus);
@@ -1156,7 +1156,7 @@ namespace JaltaRia
 
             using (SafeFileHandle SensorHandle = SensorHubObject.GetSensorHandle())
             {
-                if (!SensorHandle.Equals(null))
+                if (SensorHandle != null)
                 {
                     SensorHubObject.SensorHidObject.OutputReportBuffer[0] = ControlNodeReportId; //Report ID.
                     SensorHubObject.SensorHidObject.OutputReportBuffer[1] = Convert.ToByte(ControlNodeCommand_t.CalibrationStatus);
@@ -1192,7 +1192,7 @@ namespace JaltaRia
 
             using (SafeFileHandle SensorHandle = SensorHubObject.GetSensorHandle())
             {
-                if (!SensorHandle.Equals(null))
+                if (SensorHandle != null)
                 {
                     SensorHubObject.SensorHidObject.OutputReportBuffer[0] = ControlNodeReportId; //Report ID.
                     SensorHubObject.SensorHidObject.OutputReportBuffer[1] = Convert.ToByte(ControlNodeCommand_t.CalibrationStatus);
@@ -1219,7 +1219,7 @@ namespace JaltaRia
 
             using (SafeFileHandle SensorHandle = SensorHubObject.GetSensorHandle())
             {
-                if (!SensorHandle.Equals(null))
+                if (SensorHandle != null)
                 {
                     SensorHubObject.SensorHidObject.OutputReportBuffer[0] = ControlNodeReportId; //Report ID.
                     SensorHubObject.SensorHidObject.OutputReportBuffer[1] = Convert.ToByte(ControlNodeCommand_t.CalibrationStatus);
@@ -1246,7 +1246,7 @@ namespace JaltaRia
 
             using (SafeFileHandle SensorHandle = SensorHubObject.GetSensorHandle())
             {
-                if (!SensorHandle.Equals(null))
+                if (SensorHandle != null)
                 {
                     SensorHubObject.SensorHidObject.OutputReportBuffer[0] = ControlNodeReportId; //Report ID.
                     SensorHubObject.SensorHidObject.OutputReportBuffer[1] = Convert.ToByte(ControlNodeCommand_t.CalibrationStatus);
@@ -1286,7 +1286,7 @@ namespace JaltaRia
 
             using (SafeFileHandle SensorHandle = SensorHubObject.GetSensorHandle())
             {
-                if (!SensorHandle.Equals(null))
+                if (SensorHandle != null)
                 {
                     SensorHubObject.SensorHidObject.OutputReportBuffer[0] = ControlNodeReportId; //Report ID.
                     SensorHubObject.SensorHidObject.OutputReportBuffer[1] = Convert.ToByte(ControlNodeCommand_t.CalibrationStatus);
@@ -1313,7 +1313,7 @@ namespace JaltaRia
 
             using (SafeFileHandle SensorHandle = SensorHubObject.GetSensorHandle())
             {
-                if (!SensorHandle.Equals(null))
+                if (SensorHandle != null)
                 {
                     SensorHubObject.SensorHidObject.OutputReportBuffer[0] = ControlNodeReportId; //Report ID.
                     SensorHubObject.SensorHidObject.OutputReportBuffer[1] = Convert.ToByte(ControlNodeCommand_t.CalibrationStatus);
@@ -1340,7 +1340,7 @@ namespace JaltaRia
 
             using (SafeFileHandle SensorHandle = SensorHubObject.GetSensorHandle())
             {
-                if (!SensorHandle.Equals(null))
+                if (SensorHandle != null)
                 {
                     SensorHubObject.SensorHidObject.OutputReportBuffer[0] = ControlNodeReportId; //Report ID.
                     SensorHubObject.SensorHidObject.OutputReportBuffer[1] = Convert.ToByte(ControlNodeCommand_t.CalibrationStatus);
@@ -1383,7 +1383,7 @@ namespace JaltaRia
 
             using (SafeFileHandle SensorHandle = SensorHubObject.GetSensorHandle())
             {
-                if (!SensorHandle.Equals(null))
+                if (SensorHandle != null)
                 {
                     SensorHubObject.SensorHidObject.OutputReportBuffer[0] = ControlNodeReportId; //Report ID.
                     SensorHubObject.SensorHidObject.OutputReportBuffer[1] = Convert.ToByte(0x0F);
@@ -1412,7 +1412,7 @@ namespace JaltaRia
 
             using (SafeFileHandle SensorHandle = SensorHubObject.GetSensorHandle())
             {
-                if (!SensorHandle.Equals(null))
+                if (SensorHandle != null)
                 {
                     SensorHubObject.SensorHidObject.OutputReportBuffer[0] = ControlNodeReportId; //Report ID.
                     SensorHubObject.SensorHidObject.OutputReportBuffer[1] = Convert.ToByte(0x0F);
@@ -1439,7 +1439,7 @@ namespace JaltaRia
 
             using (SafeFileHandle SensorHandle = SensorHubObject.GetSensorHandle())
             {
-                if (!SensorHandle.Equals(null))
+                if (SensorHandle != null)
                 {
                     SensorHubObject.SensorHidObject.OutputReportBuffer[0] = ControlNodeReportId; //Report ID.
                     SensorHubObject.SensorHidObject.OutputReportBuffer[1] = Convert.ToByte(0x0F);
@@ -1467,7 +1467,7 @@ namespace JaltaRia
 
             using (SafeFileHandle SensorHandle = SensorHubObject.GetSensorHandle())
             {
-                if (!SensorHandle.Equals(null))
+                if (SensorHandle != null)
                 {
                     SensorHubObject.SensorHidObject.OutputReportBuffer[0] = ControlNodeReportId; //Report ID.
                     SensorHubObject.SensorHidObject.OutputReportBuffer[1] = Convert.ToByte(0x0F);
@@ -1494,7 +1494,7 @@ namespace JaltaRia
 
             using (SafeFileHandle SensorHandle = SensorHubObject.GetSensorHandle())
             {
-                if (!SensorHandle.Equals(null))
+                if (SensorHandle != null)
                 {
                     SensorHubObject.SensorHidObject.OutputReportBuffer[0] = ControlNodeReportId; //Report ID.
                     SensorHubObject.SensorHidObject.OutputReportBuffer[1] = Convert.ToByte(ControlNodeCommand_t.CalibrationStatus);
@@ -1521,7 +1521,7 @@ namespace JaltaRia
 
             using (SafeFileHandle SensorHandle = SensorHubObject.GetSensorHandle())
             {
-                if (!SensorHandle.Equals(null))
+                if (SensorHandle != null)
                 {
                     SensorHubObject.SensorHidObject.OutputReportBuffer[0] = ControlNodeReportId; //Report ID.
                     SensorHubObject.SensorHidObject.OutputReportBuffer[1] = Convert.ToByte(ControlNodeCommand_t.CalibrationStatus);
@@ -1548,7 +1548,7 @@ namespace JaltaRia
 
             using (SafeFileHandle SensorHandle = SensorHubObject.GetSensorHandle())
             {
-                if (!SensorHandle.Equals(null))
+                if (SensorHandle != null)
                 {
                     SensorHubObject.SensorHidObject.OutputReportBuffer[0] = ControlNodeReportId; //Report ID.
                     SensorHubObject.SensorHidObject.OutputReportBuffer[1] = Convert.ToByte(ControlNodeCommand_t.CalibrationStatus);

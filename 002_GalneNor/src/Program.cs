@@ -2978,12 +2978,12 @@ namespace GalneNor
             }
             else if (commandLineParameters.Contains(CommandLineParameter.GetMainSensorsReference))
             {
-                bool MainSensorsInBase = false;
+                bool MainSensorsInScreen = false;
 
-                if (retVal = SensorClass.GetMainSensorsReference(ref MainSensorsInBase))
+                if (retVal = SensorClass.GetMainSensorsReference(ref MainSensorsInScreen))
                 {
                     string s = "The reference sensors are present in the ";
-                    s += (!MainSensorsInBase ? "screen" : "base");
+                    s += (MainSensorsInScreen ? "screen" : "base");
                     Console.WriteLine(s);
                 }
             }
