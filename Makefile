@@ -8,7 +8,6 @@ all:
 	ln -sf hid.dll $(OUT)/kernel32.dll
 	install -m 755 stubs/st_devcon $(OUT)/st_devcon_x64.exe
 
-
 # Runs the tests with the net48 xunit console runner of the NuGet package the test project uses.
 test: all
 	dotnet build tests/Tests.csproj -c Release -o $(OUT)/tests
