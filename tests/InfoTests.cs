@@ -51,13 +51,17 @@ namespace GalneNor.Tests
         }
 
         [Fact]
-        public void StmWithoutVersionInNameFails()
+        public void StmWithoutVersionInNameOrWithBadImageFails()
         {
             using (var tool = new Tool(null))
             {
                 HexImage.Write(Path.Combine(tool.Dir, "STM32F103_HIDoverUSB.hex"), HexImage.Data(0x32, 0x01, 100));
                 Assert.Equal(5, tool.Run("/stm", "STM32F103_HIDoverUSB.hex").Code);
                 Assert.False(tool.Has("STM32F103_HIDoverUSB.stm"));
+
+                HexImage.Write(Path.Combine(tool.Dir, "STM32F103_HIDoverUSB_V0132.hex"), HexImage.Data(0x32, 0x01, 100), badChecksum: true);
+                Assert.Equal(2, tool.Run("/stm", "STM32F103_HIDoverUSB_V0132.hex").Code);
+                Assert.False(tool.Has("STM32F103_HIDoverUSB_V0132.stm"));
             }
         }
 
@@ -107,7 +111,7 @@ namespace GalneNor.Tests
         [Fact]
         public void GetSensorsListsModelsAndMissingSensors()
         {
-            using (var tool = new Tool(Tool.HubWith("-sensor 1 ")))
+            using (var tool = new Tool(Tool.HubWith("-sensor 1 ", "-sensor 0 HTS221 HID Hygrometer", "+sensor 9 OTHER Vendor Tilt", "+sensor 9 OTHER Vendor Orientation", "+sensor 0 HTS221 HID Hygrometer")))
             {
                 var run = tool.Run("/getsensors");
                 Assert.Equal(0, run.Code);
@@ -116,6 +120,7 @@ namespace GalneNor.Tests
                 Assert.Matches(@"Magnetometer:\s+LSM303D", run.Output);
                 Assert.Matches(@"Light Sensor:\s+CM3323", run.Output);
                 Assert.Matches(@"Proximity Sensor:\s+VCNL4020", run.Output);
+                Assert.Matches(@"Hygrometer Sensor:\s+HTS221", run.Output);
             }
         }
     }

@@ -96,6 +96,22 @@ namespace GalneNor.Tests
                 Assert.Contains("There was an error parsing the calibration file.", run.Output);
             }
         }
+
+        [Fact]
+        public void CalibrationFailsWithoutTheSensorInterface()
+        {
+            using (var tool = new Tool(Tool.HubWith("mode bootloader")))
+            {
+                tool["acc_cal.txt"] = "ACCELEROMETER_CALIBRATION_FILE\nACCELEROMETER_X_OFFSET = 5\nACCELEROMETER_Y_OFFSET = 2\nACCELEROMETER_Z_OFFSET = 4\n";
+                tool["acc_cal_svty.txt"] = "ACCELEROMETER_SENSITIVITY_FILE\nACCELEROMETER_X_SENSITIVTY = 0.061\nACCELEROMETER_Y_SENSITIVTY = 0.062\nACCELEROMETER_Z_SENSITIVTY = 0.06\n";
+                Assert.Equal(9, tool.Run("/acc_cal", "-get").Code);
+                Assert.Equal(9, tool.Run("/acc_cal", "-sixd", "-get").Code);
+                Assert.Equal(9, tool.Run("/acc_cal", "-set").Code);
+                Assert.Equal(9, tool.Run("/acc_cal", "-sixd", "-set").Code);
+                Assert.Equal(9, tool.Run("/gyro_cal", "-auto").Code);
+                Assert.False(tool.Has("gyro_cal.txt"));
+            }
+        }
     }
 
     public class SecondaryAccelerometerTests

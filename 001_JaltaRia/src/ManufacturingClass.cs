@@ -387,6 +387,10 @@ namespace JaltaRia
                             }
                         }
                     }
+                    else
+                    {
+                        Result = false;
+                    }
                 }
             }
 
@@ -475,6 +479,10 @@ namespace JaltaRia
                             }
                         }
                     }
+                    else
+                    {
+                        Result = false;
+                    }
                 }
             }
 
@@ -556,6 +564,10 @@ namespace JaltaRia
                             }
                         }
 
+                    }
+                    else
+                    {
+                        Result = false;
                     }
                 }
             }
@@ -964,6 +976,10 @@ namespace JaltaRia
                             }
                         }
                     }
+                    else
+                    {
+                        Result = false;
+                    }
                 }
             }
 
@@ -1036,6 +1052,10 @@ namespace JaltaRia
                                 break;
                             }
                         }
+                    }
+                    else
+                    {
+                        Result = false;
                     }
                 }
             }

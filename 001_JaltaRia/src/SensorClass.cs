@@ -127,8 +127,8 @@ namespace JaltaRia
 	    }
 
 	    /// <summary>
-	    /// Returns true as soon as STCustomSensor is not null. The flag is set before the two
-	    /// writes, so an exception swallowed by the catch still leaves the result true.
+	    /// Returns true when STCustomSensor is not null and both writes succeed; an exception
+	    /// swallowed by the catch gives false.
 	    /// </summary>
 	    private static bool SwitchToBootloaderModeViaCustomSensor()
 	    {
@@ -146,6 +146,7 @@ namespace JaltaRia
 		    }
 		    catch
 		    {
+			    OperationStatus = false;
 		    }
 		    return OperationStatus;
 	    }

@@ -149,6 +149,7 @@ namespace JaltaRia
 
                     if (!DevicePath.Contains(PnpVendorId) && !DevicePath.Contains(UsbVendorId.ToString("x")))
                     {
+                        Marshal.FreeHGlobal(DetailDataBuffer);
                         MemberIndex++;
                         continue;   // try again
                     }
@@ -161,6 +162,7 @@ namespace JaltaRia
                         // passed the vendor check.
                         if (!DevicePath.Contains("col02"))
                         {
+                            Marshal.FreeHGlobal(DetailDataBuffer);
                             MemberIndex++;
                             continue;   // try again
                         }
@@ -786,13 +788,14 @@ namespace JaltaRia
 
                 System.Diagnostics.Process p = System.Diagnostics.Process.Start(si);
                 p.WaitForExit(TimeOut);
-                // Close only releases this Process object and leaves the tool running; Kill is
-                // used only when the tool is not responding.
+                // A tool still running after the timeout is killed. Responding is true for a tool
+                // with no window, so that branch kills it as well before Close.
                 if (!p.HasExited)
                 {
                     rv = (int)STDevConReturnCodes.GenFailure;
                     if (p.Responding)
                     {
+                        p.Kill();
                         p.Close();
                     }
                     else
@@ -826,6 +829,7 @@ namespace JaltaRia
                         }
                     }
                 }
+                p.Close();
             }
             return rv;
         }
@@ -858,6 +862,7 @@ namespace JaltaRia
                     rv = (int)STDevConReturnCodes.GenFailure;
                     if (p.Responding)
                     {
+                        p.Kill();
                         p.Close();
                     }
                     else
@@ -869,6 +874,7 @@ namespace JaltaRia
                 {
                     rv = p.ExitCode;
                 }
+                p.Close();
             }
             return rv;
         }
@@ -898,6 +904,7 @@ namespace JaltaRia
                     rv = (int)STDevConReturnCodes.GenFailure;
                     if (p.Responding)
                     {
+                        p.Kill();
                         p.Close();
                     }
                     else
@@ -910,6 +917,7 @@ namespace JaltaRia
                 {
                     rv = p.ExitCode;
                 }
+                p.Close();
             }
             return rv;
         }
@@ -942,6 +950,7 @@ namespace JaltaRia
                     rv = (int)STDevConReturnCodes.GenFailure;
                     if (p.Responding)
                     {
+                        p.Kill();
                         p.Close();
                     }
                     else
@@ -953,6 +962,7 @@ namespace JaltaRia
                 {
                     rv = p.ExitCode;
                 }
+                p.Close();
             }
             return rv;
         }
@@ -982,6 +992,7 @@ namespace JaltaRia
                     rv = (int)STDevConReturnCodes.GenFailure;
                     if (p.Responding)
                     {
+                        p.Kill();
                         p.Close();
                     }
                     else
@@ -993,6 +1004,7 @@ namespace JaltaRia
                 {
                     rv = p.ExitCode;
                 }
+                p.Close();
             }
             return rv;
         }

@@ -67,11 +67,12 @@ namespace JaltaRia
 
         /// <summary>
         /// Order matters: the bootloader is probed first, then the sensor HID, then the Windows
-        /// sensor API as a fallback. Each successful probe sets deviceMode as a side effect. Fields
-        /// are never reset to Unknown, so an earlier detected mode survives a failed probe.
+        /// sensor API as a fallback. Each successful probe sets deviceMode as a side effect. The
+        /// mode starts from Unknown, so a hub that no probe reaches is reported as Unknown.
         /// </summary>
         private void Refresh()
         {
+            deviceMode = Mode.Unknown;
             // Set before any handle is opened so that GetSensorHandle uses column 2 of the sensor
             // HID device.
             sensorHidObject.ColumnNumber = 2;
@@ -215,10 +216,7 @@ namespace JaltaRia
                 }
 
 
-                // This loop walks indices 0 to stSensor inclusive over the whole list, not the
-                // matches found above. With three matches it checks allSensors[0] to [3]. The
-                // catch below swallows an index past the end.
-                for (int i = 0; i <= stSensor; i++)
+                for (int i = 0; i < allSensors.Length; i++)
                 {
                     if (allSensors[i].FriendlyName.Contains("ZenviTixelectronics") || allSensors[i].FriendlyName.Contains("HID"))
                     {
@@ -296,50 +294,52 @@ namespace JaltaRia
 
             try
             {
-                System.IO.StreamReader file = System.IO.File.OpenText("Sensors.txt");
-
-                string line;
-                while ((line = file.ReadLine()) != null)
+                using (System.IO.StreamReader file = System.IO.File.OpenText("Sensors.txt"))
                 {
-                    string[] line2 = line.Split(':');
-                    if (line2[0].Contains("Accelerometer"))
+
+                    string line;
+                    while ((line = file.ReadLine()) != null)
                     {
-                        stSensorsDictionary["Accelerometer"] = line2[1];
+                        string[] line2 = line.Split(':');
+                        if (line2[0].Contains("Accelerometer"))
+                        {
+                            stSensorsDictionary["Accelerometer"] = line2[1];
+
+                        }
+
+                        if (line2[0].Contains("Gyrometer"))
+                        {
+                            stSensorsDictionary["Gyrometer"] = line2[1];
+                        }
+
+                        if (line2[0].Contains("Compass"))
+                        {
+                            stSensorsDictionary["Magnetometer"] = line2[1];
+                        }
+
+                        if (line2[0].Contains("Barometer"))
+                        {
+                            stSensorsDictionary["Barometer"] = line2[1];
+                        }
+
+                        if (line2[0].Contains("Proximity"))
+                        {
+                            stSensorsDictionary["Proximity Sensor"] = line2[1];
+                        }
+
+                        // The file uses "Temperature", while the Windows 7 path matches "Thermometer".
+                        // Both fill "Temperature Sensor".
+                        if (line2[0].Contains("Temperature"))
+                        {
+                            stSensorsDictionary["Temperature Sensor"] = line2[1];
+                        }
+
+                        if (line2[0].Contains("Hygrometer"))
+                        {
+                            stSensorsDictionary["Hygrometer Sensor"] = line2[1];
+                        }
 
                     }
-
-                    if (line2[0].Contains("Gyrometer"))
-                    {
-                        stSensorsDictionary["Gyrometer"] = line2[1];
-                    }
-
-                    if (line2[0].Contains("Compass"))
-                    {
-                        stSensorsDictionary["Magnetometer"] = line2[1];
-                    }
-
-                    if (line2[0].Contains("Barometer"))
-                    {
-                        stSensorsDictionary["Barometer"] = line2[1];
-                    }
-
-                    if (line2[0].Contains("Proximity"))
-                    {
-                        stSensorsDictionary["Proximity Sensor"] = line2[1];
-                    }
-
-                    // The file uses "Temperature", while the Windows 7 path matches "Thermometer".
-                    // Both fill "Temperature Sensor".
-                    if (line2[0].Contains("Temperature"))
-                    {
-                        stSensorsDictionary["Temperature Sensor"] = line2[1];
-                    }
-
-                    if (line2[0].Contains("Hygrometer"))
-                    {
-                        stSensorsDictionary["Hygrometer Sensor"] = line2[1];
-                    }
-
                 }
 
             }
@@ -372,39 +372,38 @@ namespace JaltaRia
             try
             {
                 // Each getter property queries the sensor API again, so one sensor is looked up up
-                // to three times, with retries each time. Model.Equals(null) throws if Model is
-                // null, and the shared catch then skips every remaining sensor.
-                if (SensorApiClass.STAccelerometer != null && !SensorApiClass.STAccelerometer.Model.Equals(null))
+                // to three times, with retries each time.
+                if (SensorApiClass.STAccelerometer != null && SensorApiClass.STAccelerometer.Model != null)
                 {
                     stSensorsDictionary["Accelerometer"] = SensorApiClass.STAccelerometer.Model;
                 }
 
-                if (SensorApiClass.STGyrometer != null && !SensorApiClass.STGyrometer.Model.Equals(null))
+                if (SensorApiClass.STGyrometer != null && SensorApiClass.STGyrometer.Model != null)
                 {
                     stSensorsDictionary["Gyrometer"] = SensorApiClass.STGyrometer.Model;
                 }
 
-                if (SensorApiClass.STCompass != null && !SensorApiClass.STCompass.Model.Equals(null))
+                if (SensorApiClass.STCompass != null && SensorApiClass.STCompass.Model != null)
                 {
                     stSensorsDictionary["Magnetometer"] = SensorApiClass.STCompass.Model;
                 }
 
-                if (SensorApiClass.STBarometer != null && !SensorApiClass.STBarometer.Model.Equals(null))
+                if (SensorApiClass.STBarometer != null && SensorApiClass.STBarometer.Model != null)
                 {
                     stSensorsDictionary["Barometer"] = SensorApiClass.STBarometer.Model;
                 }
 
-                if (SensorApiClass.ProximitySensor != null && !SensorApiClass.ProximitySensor.Model.Equals(null))
+                if (SensorApiClass.ProximitySensor != null && SensorApiClass.ProximitySensor.Model != null)
                 {
                     stSensorsDictionary["Proximity Sensor"] = SensorApiClass.ProximitySensor.Model;
                 }
 
-                if (SensorApiClass.STThermometer != null && !SensorApiClass.STThermometer.Model.Equals(null))
+                if (SensorApiClass.STThermometer != null && SensorApiClass.STThermometer.Model != null)
                 {
                     stSensorsDictionary["Thermometer"] = SensorApiClass.STThermometer.Model;
                 }
 
-                if (SensorApiClass.STHygrometer != null && !SensorApiClass.STHygrometer.Model.Equals(null))
+                if (SensorApiClass.STHygrometer != null && SensorApiClass.STHygrometer.Model != null)
                 {
                     stSensorsDictionary["Hygrometer"] = SensorApiClass.STHygrometer.Model;
                 }

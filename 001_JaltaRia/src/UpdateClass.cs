@@ -225,7 +225,7 @@ namespace JaltaRia
                     // whole parse return null.
                     if (ImageFile.Position < ImageFile.Length)
                     {
-                        while (Convert.ToChar(ImageFile.ReadByte()) != '\n')
+                        while (ImageFile.Position < ImageFile.Length && Convert.ToChar(ImageFile.ReadByte()) != '\n')
                         {
                         }
                     }
@@ -334,10 +334,15 @@ namespace JaltaRia
         /// version and the second the CRC, each low byte first; for example, version 0x0102 is
         /// written as "02 01". Each packet line starts with its page index and packet index.
         /// </summary>
-        public void ConvertImageToStm(FileStream ImageFile, string FileName, ushort Version)
+        public bool ConvertImageToStm(FileStream ImageFile, string FileName, ushort Version)
         {
             // This converts a hex image file to an equivalent .stm file.
             Stream ImageToCRC = GenerateCrcImage(ImageFile);
+
+            if (ImageToCRC == null)
+            {
+                return (false);
+            }
 
             CalculatedCrc = CalculateOldCRC(ImageToCRC);
             ImageToCRC.Seek(0, SeekOrigin.Begin);
@@ -408,6 +413,7 @@ namespace JaltaRia
                     StMFile.Write("\n");
                 }
             }
+            return (true);
         }
 
         /// <summary>
@@ -761,6 +767,7 @@ namespace JaltaRia
                                             Result = false;
                                         }
                                         GetCurrentState(BootloaderHandle, ref BootloaderState);
+                                        attempts++;
                                     }
                                 }
                             }
@@ -792,6 +799,7 @@ namespace JaltaRia
                                 while (BootloaderState.Equals(BootloaderState_t.CalculatingCrc) && (attempts < 100))
                                 {
                                     GetCurrentState(BootloaderHandle, ref BootloaderState);
+                                    attempts++;
                                 }
                                 // Locking is attempted only when the device reports CrcCalculated
                                 // and its CRC equals the one computed locally.

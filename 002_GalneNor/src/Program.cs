@@ -532,7 +532,10 @@ namespace GalneNor
                         // Replaces the last three characters, so the input is expected to end in a
                         // three-letter extension such as "hex".
                         string OutFileName = FileName.Substring(0, FileName.Length - 3) + "stm";
-                        UC.ConvertImageToStm(ImageFileStream, OutFileName, Version);
+                        if (!UC.ConvertImageToStm(ImageFileStream, OutFileName, Version))
+                        {
+                            exitCode.SetImageValidationError();
+                        }
                     }
                 }
                 else
