@@ -29,6 +29,7 @@ namespace GalneNor.Tests
                 Assert.Equal(4, tool.Run("/getinfo", "/getsensors").Code);
                 Assert.Equal(4, tool.Run("/getinfo", "/getinfo").Code);
                 Assert.Equal(4, tool.Run("/getinfo", "-bogus").Code);
+                Assert.Equal(4, tool.Run("/getinfo", "-HID").Code);
             }
         }
 

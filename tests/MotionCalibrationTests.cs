@@ -74,6 +74,11 @@ namespace GalneNor.Tests
 
                 Assert.Equal(0, tool.Run("/acc_cal", "-sixd", "-clear").Code);
                 Assert.Matches(@"X-Sensitivity:\s+1\n", tool.Run("/acc_cal", "-sixd", "-get").Output);
+
+                tool["acc_cal_svty.txt"] = "ACCELEROMETER_SENSITIVITY_FILE\nACCELEROMETER_X_SENSITIVTY = one\nACCELEROMETER_Y_SENSITIVTY = 0.062\nACCELEROMETER_Z_SENSITIVTY = 0.06\n";
+                run = tool.Run("/acc_cal", "-sixd", "-set");
+                Assert.Equal(9, run.Code);
+                Assert.Contains("There was an error parsing the calibration file.", run.Output);
             }
         }
 

@@ -152,11 +152,11 @@ namespace GalneNor
 
         private static void ParseHardwareId(ref List<String> Parameters, ref string HardwareId)
         {
-            if (Parameters.Contains(CommandLineParameter.SpecifyHardwareId.Description()))
+            // The hardware id must directly follow its option. An option with no token after it
+            // is left in the list, where the command's parser reports it as unknown.
+            if (Parameters.Contains(CommandLineParameter.SpecifyHardwareId.Description())
+                && Parameters.IndexOf(CommandLineParameter.SpecifyHardwareId.Description()) + 1 < Parameters.Count)
             {
-                // The hardware id must directly follow its option. If the option is the last
-                // token, the index is past the end and the List indexer throws
-                // ArgumentOutOfRangeException.
                 HardwareId = Parameters[Parameters.IndexOf(CommandLineParameter.SpecifyHardwareId.Description()) + 1];
 
                 Parameters.Remove(CommandLineParameter.SpecifyHardwareId.Description());
@@ -754,7 +754,7 @@ namespace GalneNor
                 else
                 {
                     standardParameters.Add(validCalibrationTypes[0].Value<CommandLineParameter>());
-                    Parameters.RemoveAll(x => calibrateAccelerometerParameterCalibrationTypeList.Contains(x));
+                    Parameters.RemoveAll(x => calibrateMagnetometerParameterCalibrationTypeList.Contains(x));
                 }
 
                 if (standardParameters.Contains(CommandLineParameter.PerformOrientationCalibration))

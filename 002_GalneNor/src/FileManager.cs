@@ -360,9 +360,12 @@ namespace GalneNor
                         {
                             FileString = FileString.Select(s => s.Substring(TemplateFileContents[FileString.IndexOf(s)].Length)).ToList();
                             // A value is scaled back to thousandths, so "1.25" becomes "1250" and
-                            // then 1250. A result with a fractional thousandth, such as "1.2345"
-                            // giving "1234.5", or a negative result, fails the uint parse.
-                            Success = (UInt32.TryParse(Convert.ToString(Convert.ToDouble(FileString[0])*1000), out Sensitivity[0]) && UInt32.TryParse(Convert.ToString(Convert.ToDouble(FileString[1])*1000), out Sensitivity[1]) && UInt32.TryParse(Convert.ToString(Convert.ToDouble(FileString[2])*1000), out Sensitivity[2]));
+                            // then 1250. Text that is no number, a result with a fractional
+                            // thousandth, such as "1.2345" giving "1234.5", or a negative result
+                            // fails the parse.
+                            double SensitivityX, SensitivityY, SensitivityZ;
+                            Success = (Double.TryParse(FileString[0], out SensitivityX) && Double.TryParse(FileString[1], out SensitivityY) && Double.TryParse(FileString[2], out SensitivityZ)
+                                && UInt32.TryParse(Convert.ToString(SensitivityX*1000), out Sensitivity[0]) && UInt32.TryParse(Convert.ToString(SensitivityY*1000), out Sensitivity[1]) && UInt32.TryParse(Convert.ToString(SensitivityZ*1000), out Sensitivity[2]));
                         }
                     }
                     if (!Success) { Console.WriteLine("There was an error parsing the calibration file."); }
@@ -652,7 +655,12 @@ namespace GalneNor
                         if (Double.TryParse(FileString[0], out Sensitivity[0]))
                         {
                             Sensitivity[0] = Convert.ToDouble(SplitFileString[0]);
-                            Sensitivity[1] = Convert.ToDouble(SplitFileString[2]);
+                            // A line with one coefficient splits into one part and leaves the
+                            // second coefficient as it was.
+                            if (SplitFileString.Length > 2)
+                            {
+                                Sensitivity[1] = Convert.ToDouble(SplitFileString[2]);
+                            }
                             // The initial 10 is replaced by TryParse's result. If that parse
                             // fails, the count is 0 and the method returns false.
                             int NumberOfAlrPoints = 10;

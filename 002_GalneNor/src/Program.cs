@@ -414,7 +414,7 @@ namespace GalneNor
         /// <param name="SensorHub">Reference to the new sensor hub</param>
         /// <param name="args">Command line arguments to parse for options</param>
         /// <returns>true if successful; false if there is a parsing error</returns>
-        private static bool ParseCommandLineArguments(SensorHubObject SensorHub, ref string[] args)
+        private static bool ParseCommandLineArguments(ref SensorHubObject SensorHub, ref string[] args)
         {
             // Returns false only when the parser reports an unknown parameter. Value parse
             // failures are not counted as errors.
@@ -612,7 +612,7 @@ namespace GalneNor
 
             // A parse failure sets an error. Every later block that checks NoError is then
             // skipped, except the UEFI image branch.
-            if (!ParseCommandLineArguments(sensorHubObject, ref args))
+            if (!ParseCommandLineArguments(ref sensorHubObject, ref args))
             {
                 exitCode.SetInvalidCommandError();
             }
@@ -1141,6 +1141,7 @@ namespace GalneNor
                 retval = CheckFileType(ImageFile);
                 if (!retval)
                 {
+                    ImageFile.Close();
                     ImageFile = null;
                     exitCode.SetImageValidationError();
                 }
@@ -1152,6 +1153,7 @@ namespace GalneNor
                 retval = CheckConnection(ImageFile);
                 if (!retval)
                 {
+                    ImageFile.Close();
                     ImageFile = null;
                     exitCode.SetConnectionProtocolError();
                 }
@@ -1166,6 +1168,7 @@ namespace GalneNor
                 retval = CheckProcessor(ProcessorType, ImageFile);
                 if (!retval)
                 {
+                    ImageFile.Close();
                     ImageFile = null;
                     exitCode.SetProcessorError();
                 }
@@ -1177,6 +1180,7 @@ namespace GalneNor
                 // Both checks use the file name, not the file contents.
                 if (!GetVersionFromFileName(ImageFile.Name, ref UpdateFirmwareVersion))
                 {
+                    ImageFile.Close();
                     ImageFile = null;
                     exitCode.SetImageVersionParseError();
                 }
@@ -2575,6 +2579,7 @@ namespace GalneNor
                             {
                                 Console.WriteLine();
                                 Console.WriteLine("Write aborted!");
+                                retVal = false;
                                 break;
                             }
                         }
@@ -2642,6 +2647,7 @@ namespace GalneNor
                             {
                                 Console.WriteLine();
                                 Console.WriteLine("Write aborted!");
+                                retVal = false;
                                 break;
                             }
                         }
@@ -3469,20 +3475,22 @@ namespace GalneNor
                 Defaults[4] = Coefficient[4];
                 Defaults[5] = Coefficient[5];
 
-                System.IO.StreamReader FileStream = new System.IO.StreamReader("cm3323_calibration.txt");
-                String line = null;
-                while (!FileStream.EndOfStream)
+                using (System.IO.StreamReader FileStream = new System.IO.StreamReader("cm3323_calibration.txt"))
                 {
-                    line = FileStream.ReadLine();
-                    // Each Substring length equals its key's length, so the key must start the
-                    // line. float.Parse uses the current culture and throws on text that does not
-                    // parse.
-                    if (line.Contains("MINIMUM_JUDGEMENT = ")) { string s = line.Substring(20); Defaults[0] = float.Parse(s); }
-                    if (line.Contains("MAXIMUM_JUDGEMENT = ")) { string s = line.Substring(20); Defaults[1] = float.Parse(s); }
-                    if (line.Contains("COEFFICIENT_0 = ")) { string s = line.Substring(16); Defaults[2] = float.Parse(s); }
-                    if (line.Contains("COEFFICIENT_1 = ")) { string s = line.Substring(16); Defaults[3] = float.Parse(s); }
-                    if (line.Contains("EXPONENT_0 = ")) { string s = line.Substring(13); Defaults[4] = float.Parse(s); }
-                    if (line.Contains("EXPONENT_1 = ")) { string s = line.Substring(13); Defaults[5] = float.Parse(s); }
+                    String line = null;
+                    while (!FileStream.EndOfStream)
+                    {
+                        line = FileStream.ReadLine();
+                        // Each Substring length equals its key's length, so the key must start the
+                        // line. float.Parse uses the current culture and throws on text that does not
+                        // parse.
+                        if (line.Contains("MINIMUM_JUDGEMENT = ")) { string s = line.Substring(20); Defaults[0] = float.Parse(s); }
+                        if (line.Contains("MAXIMUM_JUDGEMENT = ")) { string s = line.Substring(20); Defaults[1] = float.Parse(s); }
+                        if (line.Contains("COEFFICIENT_0 = ")) { string s = line.Substring(16); Defaults[2] = float.Parse(s); }
+                        if (line.Contains("COEFFICIENT_1 = ")) { string s = line.Substring(16); Defaults[3] = float.Parse(s); }
+                        if (line.Contains("EXPONENT_0 = ")) { string s = line.Substring(13); Defaults[4] = float.Parse(s); }
+                        if (line.Contains("EXPONENT_1 = ")) { string s = line.Substring(13); Defaults[5] = float.Parse(s); }
+                    }
                 }
 
                 // The file is written to the hub only when it exists. Keys not present in the file

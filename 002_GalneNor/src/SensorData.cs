@@ -97,9 +97,8 @@ namespace GalneNor
             }
         }
         /// <summary>
-        /// Takes the square root of the summed squared deviations from the mean, with no division
-        /// by the count. For example, X samples of 1 and 3 give mean 2, sum 2 and result about
-        /// 1.414.
+        /// Takes the square root of the mean squared deviation from the mean. For example, X
+        /// samples of 1 and 3 give mean 2, sum 2 and result 1.
         /// </summary>
         public double[] StandardDeviation
         {
@@ -112,9 +111,9 @@ namespace GalneNor
                     sensorDataList.Sum(point=>(point.Y-mean[1])*(point.Y-mean[1])),
                     sensorDataList.Sum(point=>(point.Z-mean[2])*(point.Z-mean[2]))
                 };
-                standardDeviation[0] = Math.Sqrt(standardDeviation[0]);
-                standardDeviation[1] = Math.Sqrt(standardDeviation[1]);
-                standardDeviation[2] = Math.Sqrt(standardDeviation[2]);
+                standardDeviation[0] = Math.Sqrt(standardDeviation[0] / Count);
+                standardDeviation[1] = Math.Sqrt(standardDeviation[1] / Count);
+                standardDeviation[2] = Math.Sqrt(standardDeviation[2] / Count);
                 return standardDeviation;
             }
         }
