@@ -351,16 +351,16 @@ namespace JaltaRia
 					}
 
 					// Write the X offset
-					byte[] tempboc = SmartGetBytes (SensorOffsetValues [0]);
-					Array.Copy (tempboc, 0, ReportBuffers [OutputReport], 3, 4);
+					byte[] ValueBytes = SmartGetBytes (SensorOffsetValues [0]);
+					Array.Copy (ValueBytes, 0, ReportBuffers [OutputReport], 3, 4);
 
 					// Write the Y offset
-					tempboc = SmartGetBytes (SensorOffsetValues [1]);
-					Array.Copy (tempboc, 0, ReportBuffers [OutputReport], 7, 4);
+					ValueBytes = SmartGetBytes (SensorOffsetValues [1]);
+					Array.Copy (ValueBytes, 0, ReportBuffers [OutputReport], 7, 4);
 
 					// Write the Z offset
-					tempboc = SmartGetBytes (SensorOffsetValues [2]);
-					Array.Copy (tempboc, 0, ReportBuffers [OutputReport], 11, 4);
+					ValueBytes = SmartGetBytes (SensorOffsetValues [2]);
+					Array.Copy (ValueBytes, 0, ReportBuffers [OutputReport], 11, 4);
 
 					for (UInt16 Attempt = 0; Attempt < TotalNumberOfAttempts; Attempt++) {
 						ReturnCode = Native.HidD_SetOutputReport (SensorDebugHandle, ReportBuffers [OutputReport], ReportBuffers [OutputReport].Length);
@@ -389,50 +389,50 @@ namespace JaltaRia
 					ReportBuffers [OutputReport] [1] = Convert.ToByte (LightSensorCalibrationCommand_t.SetLightSensorCalibrationValuesViaCoefficient);
 
 					// Write the Coefficient
-					byte[] tempboc = SmartGetBytes (LightSensorCoefficient);
-					Array.Copy (tempboc, 0, ReportBuffers [OutputReport], 3, 4);
+					byte[] ValueBytes = SmartGetBytes (LightSensorCoefficient);
+					Array.Copy (ValueBytes, 0, ReportBuffers [OutputReport], 3, 4);
 
 					// Write the ALR Curve
-					tempboc = SmartGetBytes (AlrCurve [0] [0]);
-					Array.Copy (tempboc, 0, ReportBuffers [OutputReport], 7, 2);
-					tempboc = SmartGetBytes (AlrCurve [0] [1]);
-					Array.Copy (tempboc, 0, ReportBuffers [OutputReport], 9, 2);
-					tempboc = SmartGetBytes (AlrCurve [1] [0]);
-					Array.Copy (tempboc, 0, ReportBuffers [OutputReport], 11, 2);
-					tempboc = SmartGetBytes (AlrCurve [1] [1]);
-					Array.Copy (tempboc, 0, ReportBuffers [OutputReport], 13, 2);
-					tempboc = SmartGetBytes (AlrCurve [2] [0]);
-					Array.Copy (tempboc, 0, ReportBuffers [OutputReport], 15, 2);
-					tempboc = SmartGetBytes (AlrCurve [2] [1]);
-					Array.Copy (tempboc, 0, ReportBuffers [OutputReport], 17, 2);
-					tempboc = SmartGetBytes (AlrCurve [3] [0]);
-					Array.Copy (tempboc, 0, ReportBuffers [OutputReport], 19, 2);
-					tempboc = SmartGetBytes (AlrCurve [3] [1]);
-					Array.Copy (tempboc, 0, ReportBuffers [OutputReport], 21, 2);
-					tempboc = SmartGetBytes (AlrCurve [4] [0]);
-					Array.Copy (tempboc, 0, ReportBuffers [OutputReport], 23, 2);
-					tempboc = SmartGetBytes (AlrCurve [4] [1]);
-					Array.Copy (tempboc, 0, ReportBuffers [OutputReport], 25, 2);
-					tempboc = SmartGetBytes (AlrCurve [5] [0]);
-					Array.Copy (tempboc, 0, ReportBuffers [OutputReport], 27, 2);
-					tempboc = SmartGetBytes (AlrCurve [5] [1]);
-					Array.Copy (tempboc, 0, ReportBuffers [OutputReport], 29, 2);
-					tempboc = SmartGetBytes (AlrCurve [6] [0]);
-					Array.Copy (tempboc, 0, ReportBuffers [OutputReport], 31, 2);
-					tempboc = SmartGetBytes (AlrCurve [6] [1]);
-					Array.Copy (tempboc, 0, ReportBuffers [OutputReport], 33, 2);
-					tempboc = SmartGetBytes (AlrCurve [7] [0]);
-					Array.Copy (tempboc, 0, ReportBuffers [OutputReport], 35, 2);
-					tempboc = SmartGetBytes (AlrCurve [7] [1]);
-					Array.Copy (tempboc, 0, ReportBuffers [OutputReport], 37, 2);
-					tempboc = SmartGetBytes (AlrCurve [8] [0]);
-					Array.Copy (tempboc, 0, ReportBuffers [OutputReport], 39, 2);
-					tempboc = SmartGetBytes (AlrCurve [8] [1]);
-					Array.Copy (tempboc, 0, ReportBuffers [OutputReport], 41, 2);
-					tempboc = SmartGetBytes (AlrCurve [9] [0]);
-					Array.Copy (tempboc, 0, ReportBuffers [OutputReport], 43, 2);
-					tempboc = SmartGetBytes (AlrCurve [9] [1]);
-					Array.Copy (tempboc, 0, ReportBuffers [OutputReport], 45, 2);
+					ValueBytes = SmartGetBytes (AlrCurve [0] [0]);
+					Array.Copy (ValueBytes, 0, ReportBuffers [OutputReport], 7, 2);
+					ValueBytes = SmartGetBytes (AlrCurve [0] [1]);
+					Array.Copy (ValueBytes, 0, ReportBuffers [OutputReport], 9, 2);
+					ValueBytes = SmartGetBytes (AlrCurve [1] [0]);
+					Array.Copy (ValueBytes, 0, ReportBuffers [OutputReport], 11, 2);
+					ValueBytes = SmartGetBytes (AlrCurve [1] [1]);
+					Array.Copy (ValueBytes, 0, ReportBuffers [OutputReport], 13, 2);
+					ValueBytes = SmartGetBytes (AlrCurve [2] [0]);
+					Array.Copy (ValueBytes, 0, ReportBuffers [OutputReport], 15, 2);
+					ValueBytes = SmartGetBytes (AlrCurve [2] [1]);
+					Array.Copy (ValueBytes, 0, ReportBuffers [OutputReport], 17, 2);
+					ValueBytes = SmartGetBytes (AlrCurve [3] [0]);
+					Array.Copy (ValueBytes, 0, ReportBuffers [OutputReport], 19, 2);
+					ValueBytes = SmartGetBytes (AlrCurve [3] [1]);
+					Array.Copy (ValueBytes, 0, ReportBuffers [OutputReport], 21, 2);
+					ValueBytes = SmartGetBytes (AlrCurve [4] [0]);
+					Array.Copy (ValueBytes, 0, ReportBuffers [OutputReport], 23, 2);
+					ValueBytes = SmartGetBytes (AlrCurve [4] [1]);
+					Array.Copy (ValueBytes, 0, ReportBuffers [OutputReport], 25, 2);
+					ValueBytes = SmartGetBytes (AlrCurve [5] [0]);
+					Array.Copy (ValueBytes, 0, ReportBuffers [OutputReport], 27, 2);
+					ValueBytes = SmartGetBytes (AlrCurve [5] [1]);
+					Array.Copy (ValueBytes, 0, ReportBuffers [OutputReport], 29, 2);
+					ValueBytes = SmartGetBytes (AlrCurve [6] [0]);
+					Array.Copy (ValueBytes, 0, ReportBuffers [OutputReport], 31, 2);
+					ValueBytes = SmartGetBytes (AlrCurve [6] [1]);
+					Array.Copy (ValueBytes, 0, ReportBuffers [OutputReport], 33, 2);
+					ValueBytes = SmartGetBytes (AlrCurve [7] [0]);
+					Array.Copy (ValueBytes, 0, ReportBuffers [OutputReport], 35, 2);
+					ValueBytes = SmartGetBytes (AlrCurve [7] [1]);
+					Array.Copy (ValueBytes, 0, ReportBuffers [OutputReport], 37, 2);
+					ValueBytes = SmartGetBytes (AlrCurve [8] [0]);
+					Array.Copy (ValueBytes, 0, ReportBuffers [OutputReport], 39, 2);
+					ValueBytes = SmartGetBytes (AlrCurve [8] [1]);
+					Array.Copy (ValueBytes, 0, ReportBuffers [OutputReport], 41, 2);
+					ValueBytes = SmartGetBytes (AlrCurve [9] [0]);
+					Array.Copy (ValueBytes, 0, ReportBuffers [OutputReport], 43, 2);
+					ValueBytes = SmartGetBytes (AlrCurve [9] [1]);
+					Array.Copy (ValueBytes, 0, ReportBuffers [OutputReport], 45, 2);
 
 					for (UInt16 Attempt = 0; Attempt < TotalNumberOfAttempts; Attempt++) {
 						ReturnCode = Native.HidD_SetOutputReport (SensorDebugHandle, ReportBuffers [OutputReport], ReportBuffers [OutputReport].Length);

@@ -37,7 +37,7 @@ namespace JaltaRia
         /// </summary>
         public SafeFileHandle GetDeviceHandle(SensorHubHandleType_t SensorHubHandleType, byte[][] ReportBuffers, ref UInt16 Version)
         {
-            bool ilFound = false;
+            bool Found = false;
             SafeFileHandle DeviceHandle = null;
             IntPtr DeviceInfoSet = IntPtr.Zero;                 // the IntPtr for the device info set
             Guid GuidHID = new Guid();                          // the GUID for HIDClass devices for SetupDi APIs
@@ -52,8 +52,8 @@ namespace JaltaRia
             // Get information about all HIDClass devices
             //----------------
 
-            ilFound = GetDeviceInfoSet(ref DeviceInfoSet);      // gets a list of all HID devices
-            if (ilFound)
+            Found = GetDeviceInfoSet(ref DeviceInfoSet);      // gets a list of all HID devices
+            if (Found)
             {
                 //----------------
                 // Prepare for calls
@@ -103,7 +103,7 @@ namespace JaltaRia
 
                     Success = Native.SetupDiGetDeviceInterfaceDetail
                                      (DeviceInfoSet,            // Interface device info handle.
-                                     ref DeviceInfoData,        // Interface data for the ilFound interface.
+                                     ref DeviceInfoData,        // Interface data for the found interface.
                                      IntPtr.Zero,
                                      0,                         // Set size to zero to retrieve the required buffer size.
                                      ref RequiredSize,          // Required size in bytes.
@@ -123,8 +123,8 @@ namespace JaltaRia
                     //---------------------
                     Success = Native.SetupDiGetDeviceInterfaceDetail
                                      (DeviceInfoSet,            // Interface device info handle.
-                                     ref DeviceInfoData,        // Interface data for the ilFound interface.
-                                     DetailDataBuffer,          // SP_DEVICE_INTERFACE_DETAIL_DATA structure.  Returns the device path of the ilFound interface.
+                                     ref DeviceInfoData,        // Interface data for the found interface.
+                                     DetailDataBuffer,          // SP_DEVICE_INTERFACE_DETAIL_DATA structure.  Returns the device path of the found interface.
                                      RequiredSize,              // Size of the SP_DEVICE_INTERFACE_DETAIL_DATA structure.
                                      ref RequiredSize,          // Buffer size required to get the detail data.
                                      IntPtr.Zero);              // Size of the SP_DEVICE_INTERFACE_DETAIL_DATA structure.

@@ -300,43 +300,43 @@ namespace JaltaRia
                     string line;
                     while ((line = file.ReadLine()) != null)
                     {
-                        string[] line2 = line.Split(':');
-                        if (line2[0].Contains("Accelerometer"))
+                        string[] fields = line.Split(':');
+                        if (fields[0].Contains("Accelerometer"))
                         {
-                            stSensorsDictionary["Accelerometer"] = line2[1];
+                            stSensorsDictionary["Accelerometer"] = fields[1];
 
                         }
 
-                        if (line2[0].Contains("Gyrometer"))
+                        if (fields[0].Contains("Gyrometer"))
                         {
-                            stSensorsDictionary["Gyrometer"] = line2[1];
+                            stSensorsDictionary["Gyrometer"] = fields[1];
                         }
 
-                        if (line2[0].Contains("Compass"))
+                        if (fields[0].Contains("Compass"))
                         {
-                            stSensorsDictionary["Magnetometer"] = line2[1];
+                            stSensorsDictionary["Magnetometer"] = fields[1];
                         }
 
-                        if (line2[0].Contains("Barometer"))
+                        if (fields[0].Contains("Barometer"))
                         {
-                            stSensorsDictionary["Barometer"] = line2[1];
+                            stSensorsDictionary["Barometer"] = fields[1];
                         }
 
-                        if (line2[0].Contains("Proximity"))
+                        if (fields[0].Contains("Proximity"))
                         {
-                            stSensorsDictionary["Proximity Sensor"] = line2[1];
+                            stSensorsDictionary["Proximity Sensor"] = fields[1];
                         }
 
                         // The file uses "Temperature", while the Windows 7 path matches "Thermometer".
                         // Both fill "Temperature Sensor".
-                        if (line2[0].Contains("Temperature"))
+                        if (fields[0].Contains("Temperature"))
                         {
-                            stSensorsDictionary["Temperature Sensor"] = line2[1];
+                            stSensorsDictionary["Temperature Sensor"] = fields[1];
                         }
 
-                        if (line2[0].Contains("Hygrometer"))
+                        if (fields[0].Contains("Hygrometer"))
                         {
-                            stSensorsDictionary["Hygrometer Sensor"] = line2[1];
+                            stSensorsDictionary["Hygrometer Sensor"] = fields[1];
                         }
 
                     }

@@ -777,8 +777,8 @@ namespace JaltaRia
                         {
                             status = "Verifying Image";
                             percentComplete = 0;
-                            UpdateEventArgs updateEventEventArgs = new UpdateEventArgs(percentComplete, status);
-                            OnUpdateEvent(updateEventEventArgs);
+                            UpdateEventArgs args = new UpdateEventArgs(percentComplete, status);
+                            OnUpdateEvent(args);
                             Thread.Sleep(1000);
                             Result = ReturnCrc(BootloaderHandle);
 
