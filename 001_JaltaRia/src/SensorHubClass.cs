@@ -466,7 +466,7 @@ namespace JaltaRia
                         CurrentMode = SensorHubMode_t.SensorMode;
                         // Overwrites slot 0 with the value from SensorClass; slot 2 keeps the
                         // attribute version.
-                        CurrentVersion[0] = (UInt16)SensorClass.GetBootloaderVersion();
+                        CurrentVersion[BL_VERSION_POSITION] = (UInt16)SensorClass.GetBootloaderVersion();
                         ProcessorType = (ProcessorType_t)SensorClass.GetProcessorType();
                     }
                 }
@@ -680,8 +680,7 @@ namespace JaltaRia
 
             GetSensorHubInfo( ref CurrentMode, ref CurrentVersion, ref ConnectionProtocol, ref ProcessorType );
 
-            // CurrentVersion[2] is the firmware slot, FW_VERSION_POSITION.
-            if (CurrentMode.Equals(SensorHubMode_t.SensorMode) && (CurrentVersion[2] < 0x0013))
+            if (CurrentMode.Equals(SensorHubMode_t.SensorMode) && (CurrentVersion[FW_VERSION_POSITION] < 0x0013))
             { 
                 Console.WriteLine("Removing device");
                 int rv = this.RemoveDevice(@"HID\SMO91D0");

@@ -464,8 +464,8 @@ namespace JaltaRia
 
         /// <summary>
         /// Re-queried on every read and never cached. The ACPI id is checked first, so a hub
-        /// visible both ways reports I2C. Status values 5, 6 and 7 are treated as present. The USB
-        /// pattern ends in "91D%" so it matches both product ids.
+        /// visible both ways reports I2C. A running, disabled or failed-to-load driver counts as
+        /// present. The USB pattern ends in "91D%" so it matches both product ids.
         /// </summary>
         public static Connection DeviceConnection
         {
@@ -475,7 +475,7 @@ namespace JaltaRia
 
                 int I2Cstatus = NativeDevconClass.GetStatusWmi("ACPI\\\\" + hardwareId + "%");
 
-                if (I2Cstatus == 5 || I2Cstatus == 6 || I2Cstatus == 7)
+                if (I2Cstatus == (int)STDevConReturnCodes.DriverRunning || I2Cstatus == (int)STDevConReturnCodes.DeviceDisabled || I2Cstatus == (int)STDevConReturnCodes.DriverFailedLoad)
                 {
                     deviceConnection = Connection.I2C;
                 }
@@ -483,7 +483,7 @@ namespace JaltaRia
                 {
                     I2Cstatus = NativeDevconClass.GetStatusWmi("USB\\\\VID_0483&PID_91D%");
 
-                    if (I2Cstatus == 5 || I2Cstatus == 6 || I2Cstatus == 7)
+                    if (I2Cstatus == (int)STDevConReturnCodes.DriverRunning || I2Cstatus == (int)STDevConReturnCodes.DeviceDisabled || I2Cstatus == (int)STDevConReturnCodes.DriverFailedLoad)
                     {
                         deviceConnection = Connection.USB;
                     }
