@@ -184,7 +184,7 @@ namespace JaltaRia
                     SensorHubObject.SensorHidObject.OutputReportBuffer[0] = REPORT_ID; // Report ID = 14
                     // Power-off is done by sending the ExitDebugMode code rather than the
                     // POWER_OFF_MOTION_SENSORS command value.
-                    SensorHubObject.SensorHidObject.OutputReportBuffer[1] = Convert.ToByte((int)SensorSelfTestCommand_t.ExitDebugMode);
+                    SensorHubObject.SensorHidObject.OutputReportBuffer[1] = Convert.ToByte(SensorSelfTestCommand_t.ExitDebugMode);
 
                     //
                     // Send the output report
@@ -661,7 +661,7 @@ namespace JaltaRia
                     SensorHubObject.SensorHidObject.OutputReportBuffer[0] = REPORT_ID; // Report ID
                     SensorHubObject.SensorHidObject.OutputReportBuffer[1] = 0x67;
 
-                    SensorHubObject.SensorHidObject.OutputReportBuffer[2] = Convert.ToByte((byte)command.GET_ALR_CURVE);
+                    SensorHubObject.SensorHidObject.OutputReportBuffer[2] = Convert.ToByte(command.GET_ALR_CURVE);
 
                     Random OperationId = new Random();
                     SensorHubObject.SensorHidObject.OutputReportBuffer[3] = Convert.ToByte(OperationId.Next(0, 255));
@@ -693,7 +693,7 @@ namespace JaltaRia
                     {
                         // The low bits of the command code select the chunk: 0xD0 fetches rows 0
                         // to 2, 0xD1 rows 3 to 5, 0xD2 rows 6 to 8, and 0xD3 row 9.
-                        SensorHubObject.SensorHidObject.OutputReportBuffer[2] = Convert.ToByte(Convert.ToByte((byte)command.GET_ALR_CURVE) | 0x01);
+                        SensorHubObject.SensorHidObject.OutputReportBuffer[2] = Convert.ToByte(Convert.ToByte(command.GET_ALR_CURVE) | 0x01);
 
                         // A fresh operation ID lets the header check tell this chunk's reply apart
                         // from the previous chunk's reply.
@@ -726,7 +726,7 @@ namespace JaltaRia
                     }
                     if (Result)
                     {
-                        SensorHubObject.SensorHidObject.OutputReportBuffer[2] = Convert.ToByte(Convert.ToByte((byte)command.GET_ALR_CURVE) | 0x02);
+                        SensorHubObject.SensorHidObject.OutputReportBuffer[2] = Convert.ToByte(Convert.ToByte(command.GET_ALR_CURVE) | 0x02);
 
                         OperationId = new Random();
                         SensorHubObject.SensorHidObject.OutputReportBuffer[3] = Convert.ToByte(OperationId.Next(0, 255));
@@ -757,7 +757,7 @@ namespace JaltaRia
                     }
                     if (Result)
                     {
-                        SensorHubObject.SensorHidObject.OutputReportBuffer[2] = Convert.ToByte(Convert.ToByte((byte)command.GET_ALR_CURVE) | 0x03);
+                        SensorHubObject.SensorHidObject.OutputReportBuffer[2] = Convert.ToByte(Convert.ToByte(command.GET_ALR_CURVE) | 0x03);
 
                         OperationId = new Random();
                         SensorHubObject.SensorHidObject.OutputReportBuffer[3] = Convert.ToByte(OperationId.Next(0, 255));
@@ -809,7 +809,7 @@ namespace JaltaRia
                     //
                     SensorHubObject.SensorHidObject.OutputReportBuffer[0] = REPORT_ID; // Report ID
                     SensorHubObject.SensorHidObject.OutputReportBuffer[1] = 0x67;
-                    SensorHubObject.SensorHidObject.OutputReportBuffer[2] = Convert.ToByte((byte)command.GET_COEFFICIENT);
+                    SensorHubObject.SensorHidObject.OutputReportBuffer[2] = Convert.ToByte(command.GET_COEFFICIENT);
 
                     Random OperationId = new Random();
                     SensorHubObject.SensorHidObject.OutputReportBuffer[3] = Convert.ToByte(OperationId.Next(0, 255));
@@ -838,7 +838,7 @@ namespace JaltaRia
                     {
                         // 0xE0 returns coefficients 0 and 1, 0xE1 returns 2 and 3, and 0xE2
                         // returns 4 and 5. Each reply holds two 4-byte floats at offsets 5 and 9.
-                        SensorHubObject.SensorHidObject.OutputReportBuffer[2] = Convert.ToByte(Convert.ToByte((byte)command.GET_COEFFICIENT) | 0x01);
+                        SensorHubObject.SensorHidObject.OutputReportBuffer[2] = Convert.ToByte(Convert.ToByte(command.GET_COEFFICIENT) | 0x01);
 
                         OperationId = new Random();
                         SensorHubObject.SensorHidObject.OutputReportBuffer[3] = Convert.ToByte(OperationId.Next(0, 255));
@@ -865,7 +865,7 @@ namespace JaltaRia
                     }
                     if (Result)
                     {
-                        SensorHubObject.SensorHidObject.OutputReportBuffer[2] = Convert.ToByte(Convert.ToByte((byte)command.GET_COEFFICIENT) | 0x02);
+                        SensorHubObject.SensorHidObject.OutputReportBuffer[2] = Convert.ToByte(Convert.ToByte(command.GET_COEFFICIENT) | 0x02);
 
                         OperationId = new Random();
                         SensorHubObject.SensorHidObject.OutputReportBuffer[3] = Convert.ToByte(OperationId.Next(0, 255));
@@ -1139,7 +1139,7 @@ namespace JaltaRia
                     SensorHubObject.SensorHidObject.OutputReportBuffer[0] = REPORT_ID; // Report ID
                     SensorHubObject.SensorHidObject.OutputReportBuffer[1] = 0x67;
 
-                    SensorHubObject.SensorHidObject.OutputReportBuffer[2] = Convert.ToByte((byte)command.SET_ALR_CURVE);
+                    SensorHubObject.SensorHidObject.OutputReportBuffer[2] = Convert.ToByte(command.SET_ALR_CURVE);
 
                     Random OperationId = new Random();
                     SensorHubObject.SensorHidObject.OutputReportBuffer[3] = Convert.ToByte(OperationId.Next(0, 255));
@@ -1173,7 +1173,7 @@ namespace JaltaRia
                     }
                     if (Result)
                     {
-                        SensorHubObject.SensorHidObject.OutputReportBuffer[2] = Convert.ToByte(Convert.ToByte((byte)command.SET_ALR_CURVE) | 0x01);
+                        SensorHubObject.SensorHidObject.OutputReportBuffer[2] = Convert.ToByte(Convert.ToByte(command.SET_ALR_CURVE) | 0x01);
 
                         OperationId = new Random();
                         SensorHubObject.SensorHidObject.OutputReportBuffer[3] = Convert.ToByte(OperationId.Next(0, 255));
@@ -1205,7 +1205,7 @@ namespace JaltaRia
                     }
                     if (Result)
                     {
-                        SensorHubObject.SensorHidObject.OutputReportBuffer[2] = Convert.ToByte(Convert.ToByte((byte)command.SET_ALR_CURVE) | 0x02);
+                        SensorHubObject.SensorHidObject.OutputReportBuffer[2] = Convert.ToByte(Convert.ToByte(command.SET_ALR_CURVE) | 0x02);
 
                         OperationId = new Random();
                         SensorHubObject.SensorHidObject.OutputReportBuffer[3] = Convert.ToByte(OperationId.Next(0, 255));
@@ -1237,7 +1237,7 @@ namespace JaltaRia
                     }
                     if (Result)
                     {
-                        SensorHubObject.SensorHidObject.OutputReportBuffer[2] = Convert.ToByte(Convert.ToByte((byte)command.SET_ALR_CURVE) | 0x03);
+                        SensorHubObject.SensorHidObject.OutputReportBuffer[2] = Convert.ToByte(Convert.ToByte(command.SET_ALR_CURVE) | 0x03);
 
                         OperationId = new Random();
                         SensorHubObject.SensorHidObject.OutputReportBuffer[3] = Convert.ToByte(OperationId.Next(0, 255));
@@ -1285,7 +1285,7 @@ namespace JaltaRia
                     //
                     SensorHubObject.SensorHidObject.OutputReportBuffer[0] = REPORT_ID; // Report ID
                     SensorHubObject.SensorHidObject.OutputReportBuffer[1] = 0x67;
-                    SensorHubObject.SensorHidObject.OutputReportBuffer[2] = Convert.ToByte((byte)command.SET_COEFFICIENT);
+                    SensorHubObject.SensorHidObject.OutputReportBuffer[2] = Convert.ToByte(command.SET_COEFFICIENT);
 
                     Random OperationId = new Random();
                     SensorHubObject.SensorHidObject.OutputReportBuffer[3] = Convert.ToByte(OperationId.Next(0, 255));
@@ -1313,7 +1313,7 @@ namespace JaltaRia
                         // timing the device sees between chunks.
                         Thread.Sleep(500);
 
-                        SensorHubObject.SensorHidObject.OutputReportBuffer[2] = Convert.ToByte(Convert.ToByte((byte)command.SET_COEFFICIENT) | 0x01);
+                        SensorHubObject.SensorHidObject.OutputReportBuffer[2] = Convert.ToByte(Convert.ToByte(command.SET_COEFFICIENT) | 0x01);
 
                         OperationId = new Random();
                         SensorHubObject.SensorHidObject.OutputReportBuffer[3] = Convert.ToByte(OperationId.Next(0, 255));
@@ -1341,7 +1341,7 @@ namespace JaltaRia
                         // write therefore takes at least one second.
                         Thread.Sleep(500);
 
-                        SensorHubObject.SensorHidObject.OutputReportBuffer[2] = Convert.ToByte(Convert.ToByte((byte)command.SET_COEFFICIENT) | 0x02);
+                        SensorHubObject.SensorHidObject.OutputReportBuffer[2] = Convert.ToByte(Convert.ToByte(command.SET_COEFFICIENT) | 0x02);
 
                         OperationId = new Random();
                         SensorHubObject.SensorHidObject.OutputReportBuffer[3] = Convert.ToByte(OperationId.Next(0, 255));
