@@ -506,8 +506,7 @@ namespace JaltaRia
                 switch (deviceMode)
                 {
                     case Mode.Bootloader:
-                        UpdateClass tempobj = new UpdateClass();
-                        tempobj.SwitchModes(Mode.Sensor);
+                        new UpdateClass().SwitchModes(Mode.Sensor);
                         break;
                     case Mode.Sensor:
                         SensorClass.SwitchModes(Mode.Bootloader);
