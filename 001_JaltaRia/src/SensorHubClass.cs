@@ -200,7 +200,6 @@ namespace JaltaRia
                     Native.HIDD_ATTRIBUTES Attributes = new Native.HIDD_ATTRIBUTES();
                     Attributes.Size = Marshal.SizeOf(Attributes);
 
-                    Success = default(bool);
                     Success = Native.HidD_GetAttributes(DeviceHandle, ref Attributes);
                     if (!Success)    // Confirm that the attributes are returned.
                     {
@@ -316,7 +315,6 @@ namespace JaltaRia
 
             if (!Result) 
             {  
-                Result = default(Boolean);
                 Result = Native.HidD_FreePreparsedData(PreparsedData);   
                 if (!Result) 
                 {
@@ -337,7 +335,6 @@ namespace JaltaRia
             rv = Native.HidP_GetCaps(PreparsedData, ref Capabilities);
             if (rv == -1)
             {
-                Result = default(Boolean);
                 Result = Native.HidD_FreePreparsedData(PreparsedData);   
                 if (!Result) 
                 {
@@ -352,7 +349,6 @@ namespace JaltaRia
             // stay as they were, which is null for a fresh array.
             ResizeReportArrays(Capabilities, ReportBuffers);
 
-            Result = default(Boolean);
             Result = Native.HidD_FreePreparsedData(PreparsedData);   
             if (!Result) 
             {
