@@ -134,10 +134,10 @@ namespace JaltaRia
             // The handle is disposed at the end of each call, so every public operation opens and
             // closes its own handle. Methods that send several reports reuse one handle across
             // them.
-            using (SafeFileHandle DebugHandle = SensorHubObject.GetSensorHandle())
+            using (SafeFileHandle SensorHandle = SensorHubObject.GetSensorHandle())
             {
                 // A null handle makes the method return false without touching the shared buffers.
-                if (DebugHandle != null)
+                if (SensorHandle != null)
                 {
                     //
                     // Prepare the output report
@@ -155,7 +155,7 @@ namespace JaltaRia
                     {
                         // Success is reported as soon as the device accepts the output report. No
                         // input report is read back to confirm the power state.
-                        Result = NativeHidClass.HidD_SetOutputReport(DebugHandle, SensorHubObject.SensorHidObject.OutputReportBuffer, SensorHubObject.SensorHidObject.OutputReportBuffer.Length);
+                        Result = NativeHidClass.HidD_SetOutputReport(SensorHandle, SensorHubObject.SensorHidObject.OutputReportBuffer, SensorHubObject.SensorHidObject.OutputReportBuffer.Length);
                         if (Result)
                         {
                             break;
@@ -174,9 +174,9 @@ namespace JaltaRia
         {
             bool Result = false;
 
-            using (SafeFileHandle DebugHandle = SensorHubObject.GetSensorHandle())
+            using (SafeFileHandle SensorHandle = SensorHubObject.GetSensorHandle())
             {
-                if (DebugHandle != null)
+                if (SensorHandle != null)
                 {
                     //
                     // Prepare the output report
@@ -191,7 +191,7 @@ namespace JaltaRia
                     //
                     for (ushort Attempt = 0; Attempt < TotalNumberOfAttempts; Attempt++)
                     {
-                        Result = NativeHidClass.HidD_SetOutputReport(DebugHandle, SensorHubObject.SensorHidObject.OutputReportBuffer, SensorHubObject.SensorHidObject.OutputReportBuffer.Length);
+                        Result = NativeHidClass.HidD_SetOutputReport(SensorHandle, SensorHubObject.SensorHidObject.OutputReportBuffer, SensorHubObject.SensorHidObject.OutputReportBuffer.Length);
                         if (Result)
                         {
                             break;
@@ -239,7 +239,7 @@ namespace JaltaRia
         //
         // Description: Retrieve calibration input report
         //
-        private static bool RetrieveCalibrationInputReport(SafeFileHandle DebugHandle, byte ReportId)
+        private static bool RetrieveCalibrationInputReport(SafeFileHandle SensorHandle, byte ReportId)
         {
             // Returns true only when a report with a matching header and a status of 1 was read.
             // On false, InputReportBuffer may still hold the last unmatched reply, and callers
@@ -259,7 +259,7 @@ namespace JaltaRia
             {
                 // Each attempt re-reads the report without resending the request, so retries here
                 // only wait for a matching reply. They never repeat the command.
-                Result = NativeHidClass.HidD_GetInputReport(DebugHandle, SensorHubObject.SensorHidObject.InputReportBuffer, SensorHubObject.SensorHidObject.InputReportBuffer.Length);
+                Result = NativeHidClass.HidD_GetInputReport(SensorHandle, SensorHubObject.SensorHidObject.InputReportBuffer, SensorHubObject.SensorHidObject.InputReportBuffer.Length);
                 if (Result)
                 {
                     // A report that arrives but fails the header or status check counts as a
@@ -308,9 +308,9 @@ namespace JaltaRia
 
             if (Result)
             {
-                using (SafeFileHandle DebugHandle = SensorHubObject.GetSensorHandle())
+                using (SafeFileHandle SensorHandle = SensorHubObject.GetSensorHandle())
                 {
-                    if (DebugHandle != null)
+                    if (SensorHandle != null)
                     {
                         //
                         // Prepare the output report
@@ -347,7 +347,7 @@ namespace JaltaRia
                         //
                         for (ushort Attempt = 0; Attempt < TotalNumberOfAttempts; Attempt++)
                         {
-                            Result = NativeHidClass.HidD_SetOutputReport(DebugHandle, SensorHubObject.SensorHidObject.OutputReportBuffer, SensorHubObject.SensorHidObject.OutputReportBuffer.Length);
+                            Result = NativeHidClass.HidD_SetOutputReport(SensorHandle, SensorHubObject.SensorHidObject.OutputReportBuffer, SensorHubObject.SensorHidObject.OutputReportBuffer.Length);
                             if (Result)
                             {
                                 break;
@@ -355,7 +355,7 @@ namespace JaltaRia
                         }
                         if (Result)
                         {
-                            Result = RetrieveCalibrationInputReport(DebugHandle, REPORT_ID);
+                            Result = RetrieveCalibrationInputReport(SensorHandle, REPORT_ID);
                             if (Result)
                             {
                                 if (SensorType.Equals(SensorType_t.PRIMARY_ACCELEROMETER) || SensorType.Equals(SensorType_t.PRIMARY_GYROMETER) ||
@@ -423,9 +423,9 @@ namespace JaltaRia
 
             if (Result)
             {
-                using (SafeFileHandle DebugHandle = SensorHubObject.GetSensorHandle())
+                using (SafeFileHandle SensorHandle = SensorHubObject.GetSensorHandle())
                 {
-                    if (DebugHandle != null)
+                    if (SensorHandle != null)
                     {
                         //
                         // Prepare the output report
@@ -454,7 +454,7 @@ namespace JaltaRia
                         //
                         for (ushort Attempt = 0; Attempt < TotalNumberOfAttempts; Attempt++)
                         {
-                            Result = NativeHidClass.HidD_SetOutputReport(DebugHandle, SensorHubObject.SensorHidObject.OutputReportBuffer, SensorHubObject.SensorHidObject.OutputReportBuffer.Length);
+                            Result = NativeHidClass.HidD_SetOutputReport(SensorHandle, SensorHubObject.SensorHidObject.OutputReportBuffer, SensorHubObject.SensorHidObject.OutputReportBuffer.Length);
                             if (Result)
                             {
                                 break;
@@ -462,7 +462,7 @@ namespace JaltaRia
                         }
                         if (Result)
                         {
-                            Result = RetrieveCalibrationInputReport(DebugHandle, REPORT_ID);
+                            Result = RetrieveCalibrationInputReport(SensorHandle, REPORT_ID);
                             if (Result)
                             {
                                 if (SensorType.Equals(SensorType_t.PRIMARY_ACCELEROMETER) || SensorType.Equals(SensorType_t.PRIMARY_GYROMETER) ||
@@ -513,9 +513,9 @@ namespace JaltaRia
             }
             if (Result)
             {
-                using (SafeFileHandle DebugHandle = SensorHubObject.GetSensorHandle())
+                using (SafeFileHandle SensorHandle = SensorHubObject.GetSensorHandle())
                 {
-                    if (DebugHandle != null)
+                    if (SensorHandle != null)
                     {
                         //
                         // Prepare the output report
@@ -538,7 +538,7 @@ namespace JaltaRia
                         //
                         for (ushort Attempt = 0; Attempt < TotalNumberOfAttempts; Attempt++)
                         {
-                            Result = NativeHidClass.HidD_SetOutputReport(DebugHandle, SensorHubObject.SensorHidObject.OutputReportBuffer, SensorHubObject.SensorHidObject.OutputReportBuffer.Length);
+                            Result = NativeHidClass.HidD_SetOutputReport(SensorHandle, SensorHubObject.SensorHidObject.OutputReportBuffer, SensorHubObject.SensorHidObject.OutputReportBuffer.Length);
                             if (Result)
                             {
                                 break;
@@ -546,7 +546,7 @@ namespace JaltaRia
                         }
                         if (Result)
                         {
-                            Result = RetrieveCalibrationInputReport(DebugHandle, REPORT_ID);
+                            Result = RetrieveCalibrationInputReport(SensorHandle, REPORT_ID);
                             if (Result)
                             {
                                 if (SensorType.Equals(SensorType_t.LIGHT_SENSOR))
@@ -589,9 +589,9 @@ namespace JaltaRia
             //
             Orientation = SensorOrientation_t.LMN_000;
 
-            using (SafeFileHandle DebugHandle = SensorHubObject.GetSensorHandle())
+            using (SafeFileHandle SensorHandle = SensorHubObject.GetSensorHandle())
             {
-                if (DebugHandle != null)
+                if (SensorHandle != null)
                 {
                     //
                     // Prepare the output report
@@ -618,7 +618,7 @@ namespace JaltaRia
                     //
                     for (ushort Attempt = 0; Attempt < TotalNumberOfAttempts; Attempt++)
                     {
-                        Result = NativeHidClass.HidD_SetOutputReport(DebugHandle, SensorHubObject.SensorHidObject.OutputReportBuffer, SensorHubObject.SensorHidObject.OutputReportBuffer.Length);
+                        Result = NativeHidClass.HidD_SetOutputReport(SensorHandle, SensorHubObject.SensorHidObject.OutputReportBuffer, SensorHubObject.SensorHidObject.OutputReportBuffer.Length);
                         if (Result)
                         {
                             break;
@@ -626,7 +626,7 @@ namespace JaltaRia
                     }
                     if (Result)
                     {
-                        Result = RetrieveCalibrationInputReport(DebugHandle, REPORT_ID);
+                        Result = RetrieveCalibrationInputReport(SensorHandle, REPORT_ID);
                         if (Result)
                         {
                             // The orientation code is read from a 2-byte field at offset 5, but
@@ -651,9 +651,9 @@ namespace JaltaRia
             // values.
             bool Result = false;
 
-            using (SafeFileHandle DebugHandle = SensorHubObject.GetSensorHandle())
+            using (SafeFileHandle SensorHandle = SensorHubObject.GetSensorHandle())
             {
-                if (DebugHandle != null)
+                if (SensorHandle != null)
                 {
                     //
                     // Prepare the output report
@@ -670,7 +670,7 @@ namespace JaltaRia
                     //
                     for (ushort Attempt = 0; Attempt < TotalNumberOfAttempts; Attempt++)
                     {
-                        Result = NativeHidClass.HidD_SetOutputReport(DebugHandle, SensorHubObject.SensorHidObject.OutputReportBuffer, SensorHubObject.SensorHidObject.OutputReportBuffer.Length);
+                        Result = NativeHidClass.HidD_SetOutputReport(SensorHandle, SensorHubObject.SensorHidObject.OutputReportBuffer, SensorHubObject.SensorHidObject.OutputReportBuffer.Length);
                         if (Result)
                         {
                             break;
@@ -678,7 +678,7 @@ namespace JaltaRia
                     }
                     if (Result)
                     {
-                        Result = RetrieveCalibrationInputReport(DebugHandle, REPORT_ID);
+                        Result = RetrieveCalibrationInputReport(SensorHandle, REPORT_ID);
                         if (Result)
                         {
                             AlrCurve[0, 0] = ByteConverter.SmartToUInt16(SensorHubObject.SensorHidObject.InputReportBuffer, 5);
@@ -704,7 +704,7 @@ namespace JaltaRia
                         //
                         for (ushort Attempt = 0; Attempt < TotalNumberOfAttempts; Attempt++)
                         {
-                            Result = NativeHidClass.HidD_SetOutputReport(DebugHandle, SensorHubObject.SensorHidObject.OutputReportBuffer, SensorHubObject.SensorHidObject.OutputReportBuffer.Length);
+                            Result = NativeHidClass.HidD_SetOutputReport(SensorHandle, SensorHubObject.SensorHidObject.OutputReportBuffer, SensorHubObject.SensorHidObject.OutputReportBuffer.Length);
                             if (Result)
                             {
                                 break;
@@ -712,7 +712,7 @@ namespace JaltaRia
                         }
                         if (Result)
                         {
-                            Result = RetrieveCalibrationInputReport(DebugHandle, REPORT_ID);
+                            Result = RetrieveCalibrationInputReport(SensorHandle, REPORT_ID);
                             if (Result)
                             {
                                 AlrCurve[3, 0] = ByteConverter.SmartToUInt16(SensorHubObject.SensorHidObject.InputReportBuffer, 5);
@@ -735,7 +735,7 @@ namespace JaltaRia
                         //
                         for (ushort Attempt = 0; Attempt < TotalNumberOfAttempts; Attempt++)
                         {
-                            Result = NativeHidClass.HidD_SetOutputReport(DebugHandle, SensorHubObject.SensorHidObject.OutputReportBuffer, SensorHubObject.SensorHidObject.OutputReportBuffer.Length);
+                            Result = NativeHidClass.HidD_SetOutputReport(SensorHandle, SensorHubObject.SensorHidObject.OutputReportBuffer, SensorHubObject.SensorHidObject.OutputReportBuffer.Length);
                             if (Result)
                             {
                                 break;
@@ -743,7 +743,7 @@ namespace JaltaRia
                         }
                         if (Result)
                         {
-                            Result = RetrieveCalibrationInputReport(DebugHandle, REPORT_ID);
+                            Result = RetrieveCalibrationInputReport(SensorHandle, REPORT_ID);
                             if (Result)
                             {
                                 AlrCurve[6, 0] = ByteConverter.SmartToUInt16(SensorHubObject.SensorHidObject.InputReportBuffer, 5);
@@ -766,7 +766,7 @@ namespace JaltaRia
                         //
                         for (ushort Attempt = 0; Attempt < TotalNumberOfAttempts; Attempt++)
                         {
-                            Result = NativeHidClass.HidD_SetOutputReport(DebugHandle, SensorHubObject.SensorHidObject.OutputReportBuffer, SensorHubObject.SensorHidObject.OutputReportBuffer.Length);
+                            Result = NativeHidClass.HidD_SetOutputReport(SensorHandle, SensorHubObject.SensorHidObject.OutputReportBuffer, SensorHubObject.SensorHidObject.OutputReportBuffer.Length);
                             if (Result)
                             {
                                 break;
@@ -774,7 +774,7 @@ namespace JaltaRia
                         }
                         if (Result)
                         {
-                            Result = RetrieveCalibrationInputReport(DebugHandle, REPORT_ID);
+                            Result = RetrieveCalibrationInputReport(SensorHandle, REPORT_ID);
                             if (Result)
                             {
                                 // The last chunk carries only row 9, so it reads just offsets 5
@@ -800,9 +800,9 @@ namespace JaltaRia
             // conversions used for integers.
             bool Result = false;
 
-            using (SafeFileHandle DebugHandle = SensorHubObject.GetSensorHandle())
+            using (SafeFileHandle SensorHandle = SensorHubObject.GetSensorHandle())
             {
-                if (DebugHandle != null)
+                if (SensorHandle != null)
                 {
                     //
                     // Prepare the output report
@@ -819,7 +819,7 @@ namespace JaltaRia
                     //
                     for (ushort Attempt = 0; Attempt < TotalNumberOfAttempts; Attempt++)
                     {
-                        Result = NativeHidClass.HidD_SetOutputReport(DebugHandle, SensorHubObject.SensorHidObject.OutputReportBuffer, SensorHubObject.SensorHidObject.OutputReportBuffer.Length);
+                        Result = NativeHidClass.HidD_SetOutputReport(SensorHandle, SensorHubObject.SensorHidObject.OutputReportBuffer, SensorHubObject.SensorHidObject.OutputReportBuffer.Length);
                         if (Result)
                         {
                             break;
@@ -827,7 +827,7 @@ namespace JaltaRia
                     }
                     if (Result)
                     {
-                        Result = RetrieveCalibrationInputReport(DebugHandle, REPORT_ID);
+                        Result = RetrieveCalibrationInputReport(SensorHandle, REPORT_ID);
                         if (Result)
                         {
                             coefficient[0] = BitConverter.ToSingle(SensorHubObject.SensorHidObject.InputReportBuffer, 5);
@@ -847,7 +847,7 @@ namespace JaltaRia
                         //
                         for (ushort Attempt = 0; Attempt < TotalNumberOfAttempts; Attempt++)
                         {
-                            Result = NativeHidClass.HidD_SetOutputReport(DebugHandle, SensorHubObject.SensorHidObject.OutputReportBuffer, SensorHubObject.SensorHidObject.OutputReportBuffer.Length);
+                            Result = NativeHidClass.HidD_SetOutputReport(SensorHandle, SensorHubObject.SensorHidObject.OutputReportBuffer, SensorHubObject.SensorHidObject.OutputReportBuffer.Length);
                             if (Result)
                             {
                                 break;
@@ -855,7 +855,7 @@ namespace JaltaRia
                         }
                         if (Result)
                         {
-                            Result = RetrieveCalibrationInputReport(DebugHandle, REPORT_ID);
+                            Result = RetrieveCalibrationInputReport(SensorHandle, REPORT_ID);
                             if (Result)
                             {
                                 coefficient[2] = BitConverter.ToSingle(SensorHubObject.SensorHidObject.InputReportBuffer, 5);
@@ -874,7 +874,7 @@ namespace JaltaRia
                         //
                         for (ushort Attempt = 0; Attempt < TotalNumberOfAttempts; Attempt++)
                         {
-                            Result = NativeHidClass.HidD_SetOutputReport(DebugHandle, SensorHubObject.SensorHidObject.OutputReportBuffer, SensorHubObject.SensorHidObject.OutputReportBuffer.Length);
+                            Result = NativeHidClass.HidD_SetOutputReport(SensorHandle, SensorHubObject.SensorHidObject.OutputReportBuffer, SensorHubObject.SensorHidObject.OutputReportBuffer.Length);
                             if (Result)
                             {
                                 break;
@@ -882,7 +882,7 @@ namespace JaltaRia
                         }
                         if (Result)
                         {
-                            Result = RetrieveCalibrationInputReport(DebugHandle, REPORT_ID);
+                            Result = RetrieveCalibrationInputReport(SensorHandle, REPORT_ID);
                             if (Result)
                             {
                                 coefficient[4] = BitConverter.ToSingle(SensorHubObject.SensorHidObject.InputReportBuffer, 5);
@@ -917,9 +917,9 @@ namespace JaltaRia
 
             if (Result)
             {
-                using (SafeFileHandle DebugHandle = SensorHubObject.GetSensorHandle())
+                using (SafeFileHandle SensorHandle = SensorHubObject.GetSensorHandle())
                 {
-                    if (DebugHandle != null)
+                    if (SensorHandle != null)
                     {
                         //
                         // Prepare the output report
@@ -969,7 +969,7 @@ namespace JaltaRia
                         //
                         for (ushort Attempt = 0; Attempt < TotalNumberOfAttempts; Attempt++)
                         {
-                            Result = NativeHidClass.HidD_SetOutputReport(DebugHandle, SensorHubObject.SensorHidObject.OutputReportBuffer, SensorHubObject.SensorHidObject.OutputReportBuffer.Length);
+                            Result = NativeHidClass.HidD_SetOutputReport(SensorHandle, SensorHubObject.SensorHidObject.OutputReportBuffer, SensorHubObject.SensorHidObject.OutputReportBuffer.Length);
                             if (Result)
                             {
                                 break;
@@ -1003,9 +1003,9 @@ namespace JaltaRia
             }
             if (Result)
             {
-                using (SafeFileHandle DebugHandle = SensorHubObject.GetSensorHandle())
+                using (SafeFileHandle SensorHandle = SensorHubObject.GetSensorHandle())
                 {
-                    if (DebugHandle != null)
+                    if (SensorHandle != null)
                     {
                         //
                         // Prepare the output report
@@ -1046,7 +1046,7 @@ namespace JaltaRia
                         //
                         for (ushort Attempt = 0; Attempt < TotalNumberOfAttempts; Attempt++)
                         {
-                            Result = NativeHidClass.HidD_SetOutputReport(DebugHandle, SensorHubObject.SensorHidObject.OutputReportBuffer, SensorHubObject.SensorHidObject.OutputReportBuffer.Length);
+                            Result = NativeHidClass.HidD_SetOutputReport(SensorHandle, SensorHubObject.SensorHidObject.OutputReportBuffer, SensorHubObject.SensorHidObject.OutputReportBuffer.Length);
                             if (Result)
                             {
                                 break;
@@ -1072,9 +1072,9 @@ namespace JaltaRia
             // four motion sensors reuses the stale command byte in byte 2.
             bool Result = false;
 
-            using (SafeFileHandle DebugHandle = SensorHubObject.GetSensorHandle())
+            using (SafeFileHandle SensorHandle = SensorHubObject.GetSensorHandle())
             {
-                if (DebugHandle != null)
+                if (SensorHandle != null)
                 {
                     //
                     // Prepare the output report
@@ -1106,7 +1106,7 @@ namespace JaltaRia
                     //
                     for (ushort Attempt = 0; Attempt < TotalNumberOfAttempts; Attempt++)
                     {
-                        Result = NativeHidClass.HidD_SetOutputReport(DebugHandle, SensorHubObject.SensorHidObject.OutputReportBuffer, SensorHubObject.SensorHidObject.OutputReportBuffer.Length);
+                        Result = NativeHidClass.HidD_SetOutputReport(SensorHandle, SensorHubObject.SensorHidObject.OutputReportBuffer, SensorHubObject.SensorHidObject.OutputReportBuffer.Length);
                         if (Result)
                         {
                             break;
@@ -1129,9 +1129,9 @@ namespace JaltaRia
             // new curve.
             bool Result = false;
 
-            using (SafeFileHandle DebugHandle = SensorHubObject.GetSensorHandle())
+            using (SafeFileHandle SensorHandle = SensorHubObject.GetSensorHandle())
             {
-                if (DebugHandle != null)
+                if (SensorHandle != null)
                 {
                     //
                     // Prepare the output report
@@ -1165,7 +1165,7 @@ namespace JaltaRia
                     //
                     for (ushort Attempt = 0; Attempt < TotalNumberOfAttempts; Attempt++)
                     {
-                        Result = NativeHidClass.HidD_SetOutputReport(DebugHandle, SensorHubObject.SensorHidObject.OutputReportBuffer, SensorHubObject.SensorHidObject.OutputReportBuffer.Length);
+                        Result = NativeHidClass.HidD_SetOutputReport(SensorHandle, SensorHubObject.SensorHidObject.OutputReportBuffer, SensorHubObject.SensorHidObject.OutputReportBuffer.Length);
                         if (Result)
                         {
                             break;
@@ -1196,7 +1196,7 @@ namespace JaltaRia
                         //
                         for (ushort Attempt = 0; Attempt < TotalNumberOfAttempts; Attempt++)
                         {
-                            Result = NativeHidClass.HidD_SetOutputReport(DebugHandle, SensorHubObject.SensorHidObject.OutputReportBuffer, SensorHubObject.SensorHidObject.OutputReportBuffer.Length);
+                            Result = NativeHidClass.HidD_SetOutputReport(SensorHandle, SensorHubObject.SensorHidObject.OutputReportBuffer, SensorHubObject.SensorHidObject.OutputReportBuffer.Length);
                             if (Result)
                             {
                                 break;
@@ -1228,7 +1228,7 @@ namespace JaltaRia
                         //
                         for (ushort Attempt = 0; Attempt < TotalNumberOfAttempts; Attempt++)
                         {
-                            Result = NativeHidClass.HidD_SetOutputReport(DebugHandle, SensorHubObject.SensorHidObject.OutputReportBuffer, SensorHubObject.SensorHidObject.OutputReportBuffer.Length);
+                            Result = NativeHidClass.HidD_SetOutputReport(SensorHandle, SensorHubObject.SensorHidObject.OutputReportBuffer, SensorHubObject.SensorHidObject.OutputReportBuffer.Length);
                             if (Result)
                             {
                                 break;
@@ -1254,7 +1254,7 @@ namespace JaltaRia
                         //
                         for (ushort Attempt = 0; Attempt < TotalNumberOfAttempts; Attempt++)
                         {
-                            Result = NativeHidClass.HidD_SetOutputReport(DebugHandle, SensorHubObject.SensorHidObject.OutputReportBuffer, SensorHubObject.SensorHidObject.OutputReportBuffer.Length);
+                            Result = NativeHidClass.HidD_SetOutputReport(SensorHandle, SensorHubObject.SensorHidObject.OutputReportBuffer, SensorHubObject.SensorHidObject.OutputReportBuffer.Length);
                             if (Result)
                             {
                                 break;
@@ -1276,9 +1276,9 @@ namespace JaltaRia
             // coefficient needs at least 6 elements. Floats use BitConverter in host byte order.
             bool Result = false;
 
-            using (SafeFileHandle DebugHandle = SensorHubObject.GetSensorHandle())
+            using (SafeFileHandle SensorHandle = SensorHubObject.GetSensorHandle())
             {
-                if (DebugHandle != null)
+                if (SensorHandle != null)
                 {
                     //
                     // Prepare the output report
@@ -1300,7 +1300,7 @@ namespace JaltaRia
                     //
                     for (ushort Attempt = 0; Attempt < TotalNumberOfAttempts; Attempt++)
                     {
-                        Result = NativeHidClass.HidD_SetOutputReport(DebugHandle, SensorHubObject.SensorHidObject.OutputReportBuffer, SensorHubObject.SensorHidObject.OutputReportBuffer.Length);
+                        Result = NativeHidClass.HidD_SetOutputReport(SensorHandle, SensorHubObject.SensorHidObject.OutputReportBuffer, SensorHubObject.SensorHidObject.OutputReportBuffer.Length);
                         if (Result)
                         {
                             break;
@@ -1328,7 +1328,7 @@ namespace JaltaRia
                         //
                         for (ushort Attempt = 0; Attempt < TotalNumberOfAttempts; Attempt++)
                         {
-                            Result = NativeHidClass.HidD_SetOutputReport(DebugHandle, SensorHubObject.SensorHidObject.OutputReportBuffer, SensorHubObject.SensorHidObject.OutputReportBuffer.Length);
+                            Result = NativeHidClass.HidD_SetOutputReport(SensorHandle, SensorHubObject.SensorHidObject.OutputReportBuffer, SensorHubObject.SensorHidObject.OutputReportBuffer.Length);
                             if (Result)
                             {
                                 break;
@@ -1356,7 +1356,7 @@ namespace JaltaRia
                         //
                         for (ushort Attempt = 0; Attempt < TotalNumberOfAttempts; Attempt++)
                         {
-                            Result = NativeHidClass.HidD_SetOutputReport(DebugHandle, SensorHubObject.SensorHidObject.OutputReportBuffer, SensorHubObject.SensorHidObject.OutputReportBuffer.Length);
+                            Result = NativeHidClass.HidD_SetOutputReport(SensorHandle, SensorHubObject.SensorHidObject.OutputReportBuffer, SensorHubObject.SensorHidObject.OutputReportBuffer.Length);
                             if (Result)
                             {
                                 break;
