@@ -473,17 +473,17 @@ namespace JaltaRia
             {
                 Connection deviceConnection = Connection.Unknown;
 
-                int I2Cstatus = NativeDevconClass.GetStatusWmi("ACPI\\\\" + hardwareId + "%");
+                int status = NativeDevconClass.GetStatusWmi("ACPI\\\\" + hardwareId + "%");
 
-                if (I2Cstatus == (int)STDevConReturnCodes.DriverRunning || I2Cstatus == (int)STDevConReturnCodes.DeviceDisabled || I2Cstatus == (int)STDevConReturnCodes.DriverFailedLoad)
+                if (status == (int)STDevConReturnCodes.DriverRunning || status == (int)STDevConReturnCodes.DeviceDisabled || status == (int)STDevConReturnCodes.DriverFailedLoad)
                 {
                     deviceConnection = Connection.I2C;
                 }
                 else
                 {
-                    I2Cstatus = NativeDevconClass.GetStatusWmi("USB\\\\VID_0483&PID_91D%");
+                    status = NativeDevconClass.GetStatusWmi("USB\\\\VID_0483&PID_91D%");
 
-                    if (I2Cstatus == (int)STDevConReturnCodes.DriverRunning || I2Cstatus == (int)STDevConReturnCodes.DeviceDisabled || I2Cstatus == (int)STDevConReturnCodes.DriverFailedLoad)
+                    if (status == (int)STDevConReturnCodes.DriverRunning || status == (int)STDevConReturnCodes.DeviceDisabled || status == (int)STDevConReturnCodes.DriverFailedLoad)
                     {
                         deviceConnection = Connection.USB;
                     }
