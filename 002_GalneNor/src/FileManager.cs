@@ -12,8 +12,8 @@ namespace GalneNor
 
         /// <summary>
         /// Indexed by the numeric value of SensorType_t, so the order must match that enum up to
-        /// ST_SECONDARY_ACC. The trailing empty name is never reached, because every caller stops
-        /// at ST_SECONDARY_ACC.
+        /// SECONDARY_ACCELEROMETER. The trailing empty name is never reached, because every caller
+        /// stops at SECONDARY_ACCELEROMETER.
         /// </summary>
         static readonly List<string> MotionSensorOffsetCalibrationFileNames = new List<string>() { "acc_cal.txt", "gyro_cal.txt", "mag_cal.txt", "sacc_cal.txt", "" };
         static readonly List<string> SensitivityCalibrationFileNames = new List<string>() { "acc_cal_svty.txt", "gyro_cal_svty.txt", "mag_cal_svty.txt", "sacc_cal_svty.txt" };
@@ -228,7 +228,7 @@ namespace GalneNor
             bool Success = false;
             int SensorIndex = Convert.ToInt32(SensorType);
 
-            // Only indexes up to ST_SECONDARY_ACC have a file name and a template.
+            // Only indexes up to SECONDARY_ACCELEROMETER have a file name and a template.
             if (SensorIndex <= Convert.ToInt32(SensorType_t.SECONDARY_ACCELEROMETER)
                 && (Offset.Length == 3))
             {
@@ -265,8 +265,8 @@ namespace GalneNor
             bool Success = false;
             int SensorIndex = Convert.ToInt32(SensorType);
 
-            // Only indexes up to ST_ACC are accepted here, even though sensitivity names and
-            // templates exist for later sensors.
+            // Only indexes up to PRIMARY_ACCELEROMETER are accepted here, even though sensitivity
+            // names and templates exist for later sensors.
             if (SensorIndex <= Convert.ToInt32(SensorType_t.PRIMARY_ACCELEROMETER)
                 && (Sensitivity.Length == 3))
             {

@@ -619,7 +619,7 @@ namespace GalneNor
 
             if (exitCode.NoError)
             {
-                // Mode None means the hub was not found. On an I2C connection the device is
+                // Mode Unknown means the hub was not found. On an I2C connection the device is
                 // re-enumerated once and looked up again before detection is treated as failed.
                 if (sensorHubObject.DeviceMode.Equals(SensorHubObject.Mode.Unknown))
                 {
@@ -676,7 +676,7 @@ namespace GalneNor
                         }
                         else
                         {
-                            // Any mode other than -sensor is sent as BootLoader.
+                            // Any mode other than -sensor is sent as Bootloader.
                             SensorHubObject.Mode RequestedMode = SensorHubObject.Mode.Bootloader;
                             if (commandLineParameters.Contains(CommandLineParameter.SensorMode))
                             {
