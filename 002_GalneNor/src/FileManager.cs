@@ -280,9 +280,9 @@ namespace GalneNor
                 List<string> FileContents = new List<string>(MotionSensorSensitivityFileContents[SensorIndex]);
                 // Sensitivity is held in thousandths and written as a decimal, so 1250 becomes
                 // "1.25".
-                FileContents[1] += Convert.ToDouble(Sensitivity[0] / 1000.0);
-                FileContents[2] += Convert.ToDouble(Sensitivity[1] / 1000.0);
-                FileContents[3] += Convert.ToDouble(Sensitivity[2] / 1000.0);
+                FileContents[1] += Sensitivity[0] / 1000.0;
+                FileContents[2] += Sensitivity[1] / 1000.0;
+                FileContents[3] += Sensitivity[2] / 1000.0;
 
                 using (StreamWriter sw = new StreamWriter(FileName))
                 {

@@ -1564,28 +1564,28 @@ namespace GalneNor
         private static bool ConfigureFreeFallSetThreshold(SensorType_t SensorType, int threshold)
         {
             var retVal = false;
-            retVal = SensorClass.SecondaryAccelerometerSetFreeFallThreshold((SensorType_t)SensorType, threshold);
+            retVal = SensorClass.SecondaryAccelerometerSetFreeFallThreshold(SensorType, threshold);
             return retVal;
         }
 
         private static bool ConfigureFreeFallGetThreshold(SensorType_t SensorType, ref UInt32 threshold)
         {
             var retVal = false;
-            retVal = SensorClass.SecondaryAccelerometerGetFreeFallThreshold((SensorType_t)SensorType, ref threshold);
+            retVal = SensorClass.SecondaryAccelerometerGetFreeFallThreshold(SensorType, ref threshold);
             return retVal;
         }
 
         private static bool ConfigureFreeFallSetDuration(SensorType_t SensorType, int duration)
         {
             var retVal = false;
-            retVal = SensorClass.SecondaryAccelerometerSetFreeFallDuration((SensorType_t)SensorType, duration);
+            retVal = SensorClass.SecondaryAccelerometerSetFreeFallDuration(SensorType, duration);
             return retVal;
         }
 
         private static bool ConfigureFreeFallGetDuration(SensorType_t SensorType, ref UInt32 duration)
         {
             var retVal = false;
-            retVal = SensorClass.SecondaryAccelerometerGetFreeFallDuration((SensorType_t)SensorType, ref duration);
+            retVal = SensorClass.SecondaryAccelerometerGetFreeFallDuration(SensorType, ref duration);
             return retVal;
         }
         #endregion
@@ -2300,9 +2300,9 @@ namespace GalneNor
                         // divided by it. For example, Max 16400 and Min -16386 give 16393 and a
                         // sensitivity of 61, which prints as 0.061. A half-range below 0.5 rounds
                         // to 0 and makes the division throw.
-                        SensorRange[0] = ((double)(AccelerometerData.Max[0] - AccelerometerData.Min[0]) / 2);
-                        SensorRange[1] = ((double)(AccelerometerData.Max[1] - AccelerometerData.Min[1]) / 2);
-                        SensorRange[2] = ((double)(AccelerometerData.Max[2] - AccelerometerData.Min[2]) / 2);
+                        SensorRange[0] = ((AccelerometerData.Max[0] - AccelerometerData.Min[0]) / 2);
+                        SensorRange[1] = ((AccelerometerData.Max[1] - AccelerometerData.Min[1]) / 2);
+                        SensorRange[2] = ((AccelerometerData.Max[2] - AccelerometerData.Min[2]) / 2);
                         SensorSensitivities[0] = 1000000 / Convert.ToUInt32((SensorRange[0]));
                         SensorSensitivities[1] = 1000000 / Convert.ToUInt32((SensorRange[1]));
                         SensorSensitivities[2] = 1000000 / Convert.ToUInt32((SensorRange[2]));
@@ -2903,7 +2903,7 @@ namespace GalneNor
                         System.Threading.Thread.Sleep(1000);
                         if (retVal = ManufacturingClass.SetAlrCurve(AlrCurve))
                         {
-                            PrintLightSensorCalibrationParameters(Convert.ToDouble(Convert.ToDouble(Sensitivity_UInt32[0]) / 1000), AlrCurve);
+                            PrintLightSensorCalibrationParameters(Convert.ToDouble(Sensitivity_UInt32[0]) / 1000, AlrCurve);
                         }
                     }
                 }
@@ -2934,7 +2934,7 @@ namespace GalneNor
                                 System.Threading.Thread.Sleep(1000);
                                 if (ManufacturingClass.SetAlrCurve(AlrCurve))
                                 {
-                                    PrintLightSensorCalibrationParameters(Convert.ToDouble(Convert.ToDouble(Sensitivity_UInt32[0]) / 1000), AlrCurve);
+                                    PrintLightSensorCalibrationParameters(Convert.ToDouble(Sensitivity_UInt32[0]) / 1000, AlrCurve);
                                 }
                             }
                         }
