@@ -394,15 +394,11 @@ namespace GalneNor
         /// </summary>
         private static bool AttemptFirmareUpdate(FileStream ImageFile)
         {
-            bool retVal = false;
-            
             UpdateEventHandlingClass UEHC = new UpdateEventHandlingClass();
             UpdateClass UC = new UpdateClass();
             UC.UpdateEvent += new UpdateEventHandler(UEHC.UpdateOccurred);
             
-            retVal = UC.UpdateFirmware(ImageFile);
-
-            return retVal;
+            return UC.UpdateFirmware(ImageFile);
         }
         #endregion
 
@@ -1542,51 +1538,37 @@ namespace GalneNor
 
         private static bool EnableSecondaryAccelerometerFreeFallInterrupt()
         {
-            var retVal = false;
-            retVal = SensorClass.EnableSecondaryAccelerometerFreeFallInterrupt();
-            return retVal;
+            return SensorClass.EnableSecondaryAccelerometerFreeFallInterrupt();
         }
 
         private static bool DisableSecondaryAccelerometerFreeFallInterrupt()
         {
-            var retVal = false;
-            retVal = SensorClass.DisableSecondaryAccelerometerFreeFallInterrupt();
-            return retVal;
+            return SensorClass.DisableSecondaryAccelerometerFreeFallInterrupt();
         }
 
         private static bool GetFreeFallInterrupt(ref bool IsFreeFallInterruptEnabled)
         {
-            var retVal = false;
-            retVal = SensorClass.SecondaryAccelerometerFreeFallInterruptStatus(ref IsFreeFallInterruptEnabled);
-            return retVal;
+            return SensorClass.SecondaryAccelerometerFreeFallInterruptStatus(ref IsFreeFallInterruptEnabled);
         }
 
         private static bool ConfigureFreeFallSetThreshold(SensorType_t SensorType, int threshold)
         {
-            var retVal = false;
-            retVal = SensorClass.SecondaryAccelerometerSetFreeFallThreshold(SensorType, threshold);
-            return retVal;
+            return SensorClass.SecondaryAccelerometerSetFreeFallThreshold(SensorType, threshold);
         }
 
         private static bool ConfigureFreeFallGetThreshold(SensorType_t SensorType, ref UInt32 threshold)
         {
-            var retVal = false;
-            retVal = SensorClass.SecondaryAccelerometerGetFreeFallThreshold(SensorType, ref threshold);
-            return retVal;
+            return SensorClass.SecondaryAccelerometerGetFreeFallThreshold(SensorType, ref threshold);
         }
 
         private static bool ConfigureFreeFallSetDuration(SensorType_t SensorType, int duration)
         {
-            var retVal = false;
-            retVal = SensorClass.SecondaryAccelerometerSetFreeFallDuration(SensorType, duration);
-            return retVal;
+            return SensorClass.SecondaryAccelerometerSetFreeFallDuration(SensorType, duration);
         }
 
         private static bool ConfigureFreeFallGetDuration(SensorType_t SensorType, ref UInt32 duration)
         {
-            var retVal = false;
-            retVal = SensorClass.SecondaryAccelerometerGetFreeFallDuration(SensorType, ref duration);
-            return retVal;
+            return SensorClass.SecondaryAccelerometerGetFreeFallDuration(SensorType, ref duration);
         }
         #endregion
 
